@@ -169,7 +169,7 @@ namespace LiteView2Showcase.Demos
         #region Helpers
 
         /// <summary>Resolves when the engine posts the named event, or with null after ms.</summary>
-        protected static Task<IDictionary<string, object>> WaitWeb(EngineView v, string evt, int ms)
+        protected static Task<IDictionary<string, object>> WaitWeb(EngineView v, string evt, int ms = 15000)
         {
             TaskCompletionSource<IDictionary<string, object>> tcs = new TaskCompletionSource<IDictionary<string, object>>();
             Action<EngineView, string, IDictionary<string, object>> h = null;

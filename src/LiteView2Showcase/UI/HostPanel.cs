@@ -12,7 +12,7 @@ namespace LiteView2Showcase.UI
         public readonly Label Formula = new Label();
         private readonly Control header, footer;
 
-        public HostPanel(string formName, string caption, IList<string> sheetTabs = null)
+        public HostPanel(string formName, string caption, params string[] sheetTabs)
         {
             BackColor = Theme.HostBack;
             Font = Theme.HostFont;

@@ -35,7 +35,7 @@ namespace LiteView2Showcase.UI
             ColumnHeadersDefaultCellStyle.BackColor = Theme.Lens == Lens.VB6
                 ? Color.FromArgb(236, 233, 216) : Color.FromArgb(243, 243, 243);
             ColumnHeadersDefaultCellStyle.ForeColor = Color.FromArgb(60, 60, 60);
-            ColumnHeadersDefaultCellStyle.Font = Theme.Lens == Lens.Modern ? Theme.UiBold : Theme.HostFont;
+            ColumnHeadersDefaultCellStyle.Font = Theme.Lens == Lens.Access ? Theme.UiBold : Theme.HostFont;
             ColumnHeadersDefaultCellStyle.Alignment = Theme.Lens == Lens.Excel
                 ? DataGridViewContentAlignment.MiddleCenter : DataGridViewContentAlignment.MiddleLeft;
             RowHeadersDefaultCellStyle.BackColor = ColumnHeadersDefaultCellStyle.BackColor;
@@ -46,7 +46,7 @@ namespace LiteView2Showcase.UI
                 ? DataGridViewHeaderBorderStyle.Raised : DataGridViewHeaderBorderStyle.Single;
         }
 
-        public void Fill(IList<string> fields, IEnumerable<object[]> rows, IList<string> numeric = null)
+        public void Fill(IList<string> fields, IEnumerable<object[]> rows, params string[] numeric)
         {
             Columns.Clear();
             Rows.Clear();
@@ -87,7 +87,7 @@ namespace LiteView2Showcase.UI
         protected override void OnRowPostPaint(DataGridViewRowPostPaintEventArgs e)
         {
             base.OnRowPostPaint(e);
-            if (Theme.Lens != Lens.Modern || !Rows[e.RowIndex].Selected) return;
+            if (Theme.Lens != Lens.Access || !Rows[e.RowIndex].Selected) return;
             TextRenderer.DrawText(e.Graphics, "▶", Theme.Small,
                 new Rectangle(e.RowBounds.Left, e.RowBounds.Top, RowHeadersWidth, e.RowBounds.Height),
                 Theme.Accent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
