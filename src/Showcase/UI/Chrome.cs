@@ -228,6 +228,7 @@ namespace LiteView2Showcase.UI
             };
             var row = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 50, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(12, 8, 12, 8) };
             var close = new Button { Text = "Close", Width = 90, Height = 30, DialogResult = DialogResult.Cancel };
+            close.Click += (s, e) => Close();   // shown by Application.Run, not as a dialog: DialogResult alone does not close it
             var get = new Button { Text = "Get the WebView2 Runtime", Width = 200, Height = 30 };
             get.Click += (s, e) => { try { System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(EvergreenUrl) { UseShellExecute = true }); } catch (System.ComponentModel.Win32Exception) { } };
             row.Controls.Add(close); row.Controls.Add(get);
