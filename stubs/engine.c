@@ -285,6 +285,23 @@ static void product(Engine *e, const char *name, const char *fields) /* event 3 
     postf(e, 3, "{\"event\":\"%s\"%s%s}", name, *fields ? "," : "", fields);
 }
 
+static void product_url(Engine *e, const char *name, const char *url) /* event 3 with its url */
+{
+    Buf f = {0};
+    put(&f, "\"url\":", 6); pq(&f, url);
+    product(e, name, f.s);
+    free(f.s);
+}
+
+static void product_file(Engine *e, const char *name, const char *path, int ok) /* event 3 {path, success} */
+{
+    Buf f = {0};
+    put(&f, "\"path\":", 7); pq(&f, path);
+    pf(&f, ",\"success\":%s", ok ? "true" : "false");
+    product(e, name, f.s);
+    free(f.s);
+}
+
 static void web(Engine *e, const char *name, const char *payload) /* event 2, as the page's lv.send */
 {
     Buf in = {0}, out = {0};
@@ -460,11 +477,8 @@ static void navigate(Engine *e, const char *url)
         e->history[++e->at] = strdup(url);
         e->hist = e->at + 1;
     }
-    Buf f = {0};
-    put(&f, "\"url\":", 6); pq(&f, url);
-    product(e, "SourceChanged", f.s);
+    product_url(e, "SourceChanged", url);
     product(e, "NavigationCompleted", "\"success\":true");
-    free(f.s);
 }
 
 static const char *decide(Engine *e, const char *url, const char **reason)
@@ -493,10 +507,7 @@ static void link_click(Engine *e, const char *url, int popup)
 {
     if (strncmp(url, "http://", 7) && strncmp(url, "https://", 8))
     {
-        Buf f = {0};
-        put(&f, "\"url\":", 6); pq(&f, url);
-        product(e, "LaunchingExternalUriScheme", f.s);
-        free(f.s);
+        product_url(e, "LaunchingExternalUriScheme", url);
         return;
     }
     const char *reason, *policy = decide(e, url, &reason);
@@ -578,10 +589,7 @@ static void download(Engine *e, const char *file)
         char *lines[] = { "Delivery note DN-20417", "Harbor Point Supply, Southampton", "4 parcels, 38 kg" };
         ok = write_pdf(path, 0, 72, "Delivery note", lines, 3);
     }
-    f.n = 0;
-    put(&f, "\"path\":", 7); pq(&f, path);
-    pf(&f, ",\"success\":%s", ok ? "true" : "false");
-    product(e, "DownloadCompleted", f.s);
+    product_file(e, "DownloadCompleted", path, ok);
     free(f.s); free(path);
 }
 
@@ -611,10 +619,7 @@ static void load_page(Engine *e, int demo)
         for (int i = 0; i < 3; i++)
             if (strncmp(KbResources[i], KbOrigin, strlen(KbOrigin)))
             {
-                Buf f = {0};
-                put(&f, "\"url\":", 6); pq(&f, KbResources[i]);
-                product(e, "WebResourceRequested", f.s);
-                free(f.s);
+                product_url(e, "WebResourceRequested", KbResources[i]);
                 e->blocked++;
             }
     product(e, "DOMContentLoaded", "");
@@ -747,12 +752,9 @@ static int invoice_pdf(Engine *e, const char *d, Buf *r)
     int landscape = !strcmp(orientation, "landscape");
     double margin = !strcmp(margins, "narrow") ? 36 : !strcmp(margins, "wide") ? 108 : 72;
     int ok = write_pdf(path, landscape, margin, title, lines, n);
-    Buf f = {0};
-    put(&f, "\"path\":", 7); pq(&f, path);
-    pf(&f, ",\"success\":%s", ok ? "true" : "false");
-    product(e, "PrintToPdfCompleted", f.s);
+    product_file(e, "PrintToPdfCompleted", path, ok);
     for (int i = 0; i < n; i++) free(lines[i]);
-    free(f.s); free(path); free(no); free(cust); free(street); free(city); free(country); free(date); free(due); free(orientation); free(margins);
+    free(path); free(no); free(cust); free(street); free(city); free(country); free(date); free(due); free(orientation); free(margins);
     return okay(r);
 }
 
@@ -781,11 +783,8 @@ static int capture(Engine *e, const char *d, Buf *r)
         free(line);
         fclose(o);
     }
-    Buf f = {0};
-    put(&f, "\"path\":", 7); pq(&f, path);
-    pf(&f, ",\"success\":%s", ok ? "true" : "false");
-    product(e, "CaptureScreenshotCompleted", f.s);
-    free(f.s); free(path);
+    product_file(e, "CaptureScreenshotCompleted", path, ok);
+    free(path);
     return okay(r);
 }
 
@@ -843,22 +842,16 @@ static int act(Engine *e, int action, const char *d, Buf *r)
         if (to >= 0 && to < e->hist)
         {
             e->at = to;
-            Buf f = {0};
-            put(&f, "\"url\":", 6); pq(&f, e->history[to]);
-            product(e, "NavigationStarting", f.s);
+            product_url(e, "NavigationStarting", e->history[to]);
             product(e, "HistoryChanged", "");
             product(e, "NavigationCompleted", "\"success\":true");
-            free(f.s);
         }
         return okay(r);
     }
     case 153:
     {
         push(e, "Navigate", "%s", d);
-        Buf f = {0};
-        put(&f, "\"url\":", 6); pq(&f, d);
-        product(e, "NavigationStarting", f.s);
-        free(f.s);
+        product_url(e, "NavigationStarting", d);
         navigate(e, d);
         return okay(r);
     }
