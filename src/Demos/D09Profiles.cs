@@ -65,7 +65,7 @@ namespace LiteView2Showcase.Demos
         {
             var r = await p.View.Run(Op.SignIn, user);
             ShowCookies(p, r);
-            if (info != null) info.Text = p.Name + " signed in as " + user + " (session cookie set by the host).";
+            if (info != null && Ok(r)) info.Text = p.Name + " signed in as " + user + " (session cookie set by the host).";
         }
 
         private void ShowCookies(Pane p, IDictionary<string, object> r)

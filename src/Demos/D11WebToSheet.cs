@@ -92,6 +92,7 @@ namespace LiteView2Showcase.Demos
             if (v is double) price = (double)v;
             else if (!double.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out price)
                 && !double.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out price)) return;
+            ((object[])imported[e.RowIndex - sheet.FirstDataRow + 1])[e.ColumnIndex] = price;
             view.Run(Op.Reprice, Json.Obj("sku", sku, "price", price));
             note.Text = sku + " price changed in the sheet: the web catalogue follows.";
         }

@@ -245,7 +245,7 @@ namespace LiteView2Showcase
             ribbon.AddTab(new RibbonTab("Developer",
                 new RibbonGroup("Proof",
                     new RibbonButton("Show VBA", "vba", () => behind.ShowVba(true)),
-                    new RibbonButton("Events\nPane", "events", () => { strip.Focus(); }))));
+                    new RibbonButton("Events\nPane", "events", () => { strip.SetExpanded(true); }))));
         }
 
         // ---- demo management ----

@@ -78,6 +78,7 @@ namespace LiteView2Showcase
                 try { alive = !Process.GetProcessById(pid).HasExited; }
                 catch (ArgumentException) { alive = false; }
                 catch (InvalidOperationException) { alive = false; }
+                catch (System.ComponentModel.Win32Exception) { alive = true; }
                 if (!alive) TryDelete(dir);
             }
         }

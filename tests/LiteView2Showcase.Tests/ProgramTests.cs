@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LiteView2Showcase.Demos;
 using LiteView2Showcase.UI;
@@ -57,15 +59,48 @@ namespace LiteView2Showcase.Tests
         }
 
         [Fact]
+        public void ShowVbaColoursCommentsButNotAQuoteInsideAString()
+        {
+            app.Open<D01Customer360>(1);
+            try
+            {
+                var colours = app.On(() =>
+                {
+                    app.Form.Behind.ShowVba(true);
+                    var code = App.Find<RichTextBox>(app.Form.Behind).Single();
+                    Func<string, Color> at = s => { code.Select(code.Text.IndexOf(s), 1); return code.SelectionColor; };
+                    return new[] { at("' Customer 360"), at("& Payload(\"country\") & \"'\": PushOrders") };
+                });
+                Assert.Equal(Color.FromArgb(0, 128, 0).ToArgb(), colours[0].ToArgb());
+                Assert.Equal(Color.FromArgb(30, 30, 30).ToArgb(), colours[1].ToArgb());
+            }
+            finally { app.On(() => app.Form.Behind.ShowVba(false)); }
+        }
+
+        [Fact]
+        public void EventsPaneOnTheRibbonExpandsTheStripIntoTheLog()
+        {
+            var ribbon = app.On(() => App.Find<Ribbon>(app.Form).Single());
+            var tabs = (List<RibbonTab>)typeof(Ribbon).GetField("tabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ribbon);
+            var events = tabs.SelectMany(t => t.Groups).SelectMany(g => g.Buttons).Single(b => b.Text == "Events\nPane");
+            app.On(() => events.Click());
+            Assert.True(app.On(() => App.Find<ListView>(app.Form.Strip).Single().Visible && app.Form.Strip.Height > 100));
+        }
+
+        [Fact]
         public void HostLensRebuildsTheOpenDemosFormInThatLook()
         {
             var d = app.Open<D01Customer360>(1);
+            Assert.True(app.Until(() => d.TestState.Contains("drill=France")));   // the page's click has come
+            app.On(() => d.SelectCustomerAt(2));
+            string selected = app.On(() => d.TestState);
             try
             {
                 app.On(() => app.Form.SetLens(Lens.Excel));
-                Assert.True(app.On(() => App.Find<SheetGrid>(d).Any() && !App.Find<ListBox>(d).Any()));
+                Assert.True(app.On(() => App.Find<SheetGrid>(d).Single().CurrentRow.Index == 3 && !App.Find<ListBox>(d).Any()));
                 app.On(() => app.Form.SetLens(Lens.VB6));
                 Assert.True(app.On(() => App.Find<RecordNav>(d).Any() && App.Find<ListBox>(d).Any()));
+                Assert.Equal(selected, app.On(() => d.TestState));
             }
             finally { app.On(() => app.Form.SetLens(Lens.Access)); }
             Assert.True(app.On(() => !App.Find<RecordNav>(d).Any() && !App.Find<SheetGrid>(d).Any()));

@@ -101,7 +101,7 @@ namespace LiteView2Showcase.Demos
                 sheet = new SheetGrid { Dock = DockStyle.Fill };
                 sheet.SelectionChanged += delegate
                 {
-                    if (building || sheet.CurrentRow == null) return;
+                    if (building || Theme.Lens != lens || sheet.CurrentRow == null) return;
                     int i = sheet.CurrentRow.Index - sheet.FirstDataRow;
                     if (i >= 0 && i < list.Count && list[i] != selected)
                     {
@@ -153,8 +153,9 @@ namespace LiteView2Showcase.Demos
                 nav = null;
             }
             building = false;
-            Refill();
         }
+
+        protected override void AfterHostBuilt() { Refill(); }
 
         // ---- database ----
 

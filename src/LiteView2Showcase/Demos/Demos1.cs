@@ -68,7 +68,7 @@ namespace LiteView2Showcase.Demos
                 radios.Controls.Add(rb);
             }
             decision = new Label { Dock = DockStyle.Top, Height = 64, Font = new Font(Theme.HostFont, FontStyle.Bold), ForeColor = Theme.Accent, Text = "Policy: click the links in the knowledge base." };
-            trackers = new Label { Dock = DockStyle.Top, Height = 24, Font = Theme.HostFont, Text = "Tracker requests blocked: 0" };
+            trackers = new Label { Dock = DockStyle.Top, Height = 24, Font = Theme.HostFont, Text = "Tracker requests blocked: " + blocked };
             findBox = HostUi.Text("", 140);
             findResult = new Label { AutoSize = true, Font = Theme.Small, Margin = new Padding(0, 7, 0, 0) };
             var findBtn = HostUi.Button("Find", delegate
@@ -281,11 +281,12 @@ namespace LiteView2Showcase.Demos
                 int done = 0;
                 foreach (var o in orders.Take(10))
                 {
-                    status.Text = "Batch: invoice " + (++done) + " of 10 (#" + o.Id + ")";
+                    status.Text = "Batch: invoice " + (done + 1) + " of 10 (#" + o.Id + ")";
                     current = o;
                     list.SelectedIndex = orders.IndexOf(o);
                     await WaitWeb(invoice, "rendered", 8000);
                     if (!await SaveOne(o)) break;
+                    done++;
                 }
                 status.Text = "Batch finished: " + done + " PDFs written.";
             }

@@ -68,7 +68,7 @@ namespace LiteView2Showcase.UI
 
         public IReadOnlyList<Crossing> Items => items;
 
-        private void SetExpanded(bool on)
+        public void SetExpanded(bool on)
         {
             expanded = on;
             list.Visible = on;

@@ -161,8 +161,8 @@ namespace LiteView2Showcase.UI
             { code.Select(m.Index, m.Length); code.SelectionColor = Color.FromArgb(163, 21, 21); }
             foreach (Match m in Regex.Matches(code.Text, @"LiteView2Ctrl\d\w*|\bpool\b"))  // the control names
             { code.Select(m.Index, m.Length); code.SelectionColor = Theme.Accent; }
-            foreach (Match m in Regex.Matches(code.Text, @"'[^\n]*"))
-            { code.Select(m.Index, m.Length); code.SelectionColor = Color.FromArgb(0, 128, 0); }
+            foreach (Match m in Regex.Matches(code.Text, @"^(?:[^'""\n]|""[^""\n]*"")*('[^\n]*)", RegexOptions.Multiline))   // a ' inside a string starts no comment
+            { code.Select(m.Groups[1].Index, m.Groups[1].Length); code.SelectionColor = Color.FromArgb(0, 128, 0); }
             code.Select(0, 0);
         }
     }

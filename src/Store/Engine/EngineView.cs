@@ -75,7 +75,7 @@ namespace LiteView2Showcase.Engine
                 return;
             }
             engine = id;
-            Views[id] = this;
+            lock (Views) Views[id] = this;
         }
 
         public void Load(int demo)
@@ -112,8 +112,11 @@ namespace LiteView2Showcase.Engine
         private static void OnNative(IntPtr context, int engine, int eventId, string data)
         {
             EngineView view;
-            if (!Views.TryGetValue(engine, out view) || view.disposed || !view.IsHandleCreated) return;
-            view.BeginInvoke(new Action(delegate { view.Dispatch(eventId, data); }));
+            lock (Views)
+            {
+                if (!Views.TryGetValue(engine, out view) || view.disposed || !view.IsHandleCreated) return;
+                view.BeginInvoke(new Action(delegate { view.Dispatch(eventId, data); }));
+            }
         }
 
         private void Dispatch(int eventId, string data)
@@ -162,7 +165,7 @@ namespace LiteView2Showcase.Engine
                     if (Json.S(j, "event") == "CreateFailed" && !retried)
                     {
                         retried = true;
-                        Views.Remove(engine);
+                        lock (Views) Views.Remove(engine);
                         Native.Destroy(engine);
                         engine = 0; IsReady = false;
                         Create(4);
@@ -244,7 +247,7 @@ namespace LiteView2Showcase.Engine
                 disposed = true;
                 if (engine != 0)
                 {
-                    Views.Remove(engine);
+                    lock (Views) Views.Remove(engine);
                     Native.Destroy(engine);
                     engine = 0;
                 }

@@ -69,7 +69,7 @@ namespace LiteView2Showcase.Demos
             mapLabel = new Label
             {
                 Dock = DockStyle.Top, Height = 22, Font = new System.Drawing.Font(Theme.HostFont, System.Drawing.FontStyle.Bold),
-                ForeColor = Theme.Accent
+                ForeColor = Theme.Accent, Text = mapCountry == null ? "" : "Filter from the web map: " + mapCountry
             };
             deliveries = new ListBox { Dock = DockStyle.Fill, Font = Theme.Small, IntegralHeight = false };
             Button save = HostUi.Button("Save notes", delegate { view.Run(Cmd.Save); });

@@ -179,7 +179,7 @@ namespace LiteView2Showcase.Demos
                 txtRef.Text = text;
                 txtRef.BackColor = System.Drawing.Color.FromArgb(255, 243, 205);
                 progress.Text = Ok(r) ? "Done: the portal's reference " + text + " is now in the form." : "The portal did not confirm.";
-                Status("Supplier Ref " + text + " read back from the portal");
+                if (Ok(r)) Status("Supplier Ref " + text + " read back from the portal");
             }
             finally { busy = false; submit.Enabled = read.Enabled = true; }
         }
