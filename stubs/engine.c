@@ -1,6 +1,6 @@
 /* Stand-in for LV2ShowcaseCore.dll, the showcase engine (the LiteView2 engine hosting WebView2 and the
    demo pages). It renders no page: it answers the program's calls from the data they carry, following the
-   protocol that src/Store/Engine/EngineView.cs and the demos use, and plays a person's clicks in a page
+   protocol that src/Engine/EngineView.cs and the demos use, and plays a person's clicks in a page
    from the file named by LV2_PAGE_CLICKS (one a line: <demo>[/<profile>] <seconds> <name> <argument>). */
 #define _GNU_SOURCE
 #include <ctype.h>

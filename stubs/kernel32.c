@@ -1,5 +1,5 @@
 /* Stand-in for Windows' kernel32.dll under Mono: LoadLibraryExW loads a library with dlopen, and
-   GetProcAddress binds the showcase engine stand-in's exports by ordinal, as src/Store/Engine/Native.cs asks. */
+   GetProcAddress binds the showcase engine stand-in's exports by ordinal, as src/Engine/Native.cs asks. */
 #include <dlfcn.h>
 #include <stdint.h>
 
