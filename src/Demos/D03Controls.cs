@@ -72,7 +72,7 @@ namespace LiteView2Showcase.Demos
                 ForeColor = Theme.Accent, Text = mapCountry == null ? "" : "Filter from the web map: " + mapCountry
             };
             deliveries = new ListBox { Dock = DockStyle.Fill, Font = Theme.Small, IntegralHeight = false };
-            Button save = HostUi.Button("Save notes", delegate { view.Run(Cmd.Save); });
+            Button save = HostUi.Button("Save notes", delegate { view.Run(Api.D3RequestNotes); });
             Host.Body.Controls.Add(deliveries);
             Host.Body.Controls.Add(new Label
             {
@@ -114,7 +114,7 @@ namespace LiteView2Showcase.Demos
         {
             memo.Text = customer.Notes;
             saved.Text = "";
-            view.Run(Cmd.Customer, Json.Obj("customer", customer.Name, "html", customer.Notes));
+            view.Run(Api.D3LoadNotes, Json.Obj("customer", customer.Name, "html", customer.Notes));
         }
 
         /// <summary>All controls, once the page reports ready. Dates are ISO so
@@ -122,7 +122,7 @@ namespace LiteView2Showcase.Demos
         private void PushAll()
         {
             LoadCustomer();
-            view.Run(Cmd.Countries, Json.Rows(Data.Orders.GroupBy(o => o.Customer.Country).Select(g =>
+            view.Run(Api.D3PushMap, Json.Rows(Data.Orders.GroupBy(o => o.Customer.Country).Select(g =>
                 (IDictionary<string, object>)new Dictionary<string, object>
                 { { "Country", g.Key },
                   { "Code", g.First().Customer.Code },
@@ -132,7 +132,7 @@ namespace LiteView2Showcase.Demos
 
         private void PushCalendar()
         {
-            view.Run(Cmd.Calendar, Json.Rows(October().Select(o =>
+            view.Run(Api.D3PushCalendar, Json.Rows(October().Select(o =>
                 (IDictionary<string, object>)new Dictionary<string, object>
                 { { "OrderID", o.Id },
                   { "Customer", o.Customer.Name.Split(' ')[0] },
@@ -182,7 +182,7 @@ namespace LiteView2Showcase.Demos
                         foreach (Product x in Data.Products.Where(x => x.Name.ToLowerInvariant().Contains(q) || x.Sku.ToLowerInvariant().Contains(q)).Take(4))
                             rows.Add(new Dictionary<string, object> { { "Kind", "Product" }, { "Name", x.Name }, { "Detail", x.Sku + "  " + HarborPoint.Money2(x.Price) } });
                     }
-                    view.Run(Cmd.SearchList, Json.Rows(rows));
+                    view.Run(Api.D3PushResults, Json.Rows(rows));
                     break;
             }
         }

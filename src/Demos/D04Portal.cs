@@ -118,7 +118,7 @@ namespace LiteView2Showcase.Demos
         private async Task<bool> Step(int n, int of, string step, string value = "")
         {
             progress.Text = "Step " + n + " of " + of + ":  " + step;
-            IDictionary<string, object> r = await view.Run(Cmd.Step,
+            IDictionary<string, object> r = await view.Run(Api.D4Step,
                 Json.Obj("step", step, "value", value));
             if (!Ok(r))
             {
@@ -170,7 +170,7 @@ namespace LiteView2Showcase.Demos
                     || !await Step(12, 13, "order.submit", ""))
                     return;
                 progress.Text = "Step 13 of 13:  WaitForElement #confirmation, GetElementTextById";
-                IDictionary<string, object> r = await view.Run(Cmd.Step,
+                IDictionary<string, object> r = await view.Run(Api.D4Step,
                     Json.Obj("step", "read.confirmation", "value", ""));
                 string text = Json.S(r, "text") ?? "";
                 if (text.StartsWith("\"") && text.EndsWith("\"") && text.Length >= 2)
@@ -197,7 +197,7 @@ namespace LiteView2Showcase.Demos
                     || !await Step(6, 7, "wait.prices", ""))
                     return;
                 progress.Text = "Step 7 of 7:  ExecuteScript getPriceRows(), JsonToRowArray";
-                IDictionary<string, object> r = await view.Run(Cmd.Step,
+                IDictionary<string, object> r = await view.Run(Api.D4Step,
                     Json.Obj("step", "prices.read", "value", ""));
                 object[] rows = r != null && r.ContainsKey("rows") ? r["rows"] as object[] : null;
                 if (rows == null || rows.Length < 2)

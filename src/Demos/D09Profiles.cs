@@ -48,7 +48,7 @@ namespace LiteView2Showcase.Demos
             p.View = NewEngine(9, "LiteView2Ctrl" + (i + 1), p.Profile);
             p.View.WebMessage += async delegate(EngineView v, string e, IDictionary<string, object> payload)
             {
-                if (e == "ready") ShowCookies(p, await v.Run(Op.Cookies));
+                if (e == "ready") ShowCookies(p, await v.Run(Api.D9Session));
                 else if (e == "signin") SignIn(p, Json.S(payload, "user"));
             };
             var frame = new SurfaceFrame(p.View, p.Name + " view") { Dock = DockStyle.Fill };
@@ -63,7 +63,7 @@ namespace LiteView2Showcase.Demos
 
         private async void SignIn(Pane p, string user)
         {
-            var r = await p.View.Run(Op.SignIn, user);
+            var r = await p.View.Run(Api.D9SignIn, user);
             ShowCookies(p, r);
             if (info != null && Ok(r)) info.Text = p.Name + " signed in as " + user + " (session cookie set by the host).";
         }
@@ -91,7 +91,7 @@ namespace LiteView2Showcase.Demos
             }, 200)));
             Host.Body.Controls.Add(HostUi.Row(HostUi.Button("Clear Admin only", async delegate
             {
-                var r = await panes[1].View.Run(Op.ClearCookies);
+                var r = await panes[1].View.Run(Api.D9Clear);
                 ShowCookies(panes[1], r);
                 info.Text = "ClearCookies on the Admin view only.";
             }, 200)));

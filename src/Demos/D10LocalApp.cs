@@ -61,11 +61,11 @@ namespace LiteView2Showcase.Demos
             Host.Body.Controls.Add(mapping);
         }
 
-        private void Theme2(string t) { view.Run(Op.Theme, t); }
+        private void Theme2(string t) { view.Run(Api.D10Theme, t); }
 
         public async void Reveal()
         {
-            var r = await view.Run(Op.Files);
+            var r = await view.Run(Api.D10Reveal);
             if (!Ok(r)) return;
             files.Items.Clear();
             var list = r["files"] as object[] ?? new object[0];

@@ -71,7 +71,7 @@ namespace LiteView2Showcase.Demos
 
         public async Task Import()
         {
-            var r = await view.Run(Op.Import);
+            var r = await view.Run(Api.D11Import);
             if (!Ok(r)) { note.Text = "Import failed."; return; }
             imported = r["rows"] as object[];
             building = true;
@@ -93,7 +93,7 @@ namespace LiteView2Showcase.Demos
             else if (!double.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out price)
                 && !double.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out price)) return;
             ((object[])imported[e.RowIndex - sheet.FirstDataRow + 1])[e.ColumnIndex] = price;
-            view.Run(Op.Reprice, Json.Obj("sku", sku, "price", price));
+            view.Run(Api.D11PriceChanged, Json.Obj("sku", sku, "price", price));
             note.Text = sku + " price changed in the sheet: the web catalogue follows.";
         }
 
@@ -102,7 +102,7 @@ namespace LiteView2Showcase.Demos
             string sku = "SKU-100";
             if (imported != null && sheet.CurrentCell != null && sheet.CurrentCell.RowIndex >= sheet.FirstDataRow)
                 sku = Convert.ToString(sheet.Rows[sheet.CurrentCell.RowIndex].Cells["SKU"].Value);
-            var r = await view.Run(Op.Cart, Json.Obj("sku", sku, "qty", 2));
+            var r = await view.Run(Api.D11AddToCart, Json.Obj("sku", sku, "qty", 2));
             cartTotal = Ok(r) ? "Cart total (a number returned by CallScriptSync):  " + Json.N(r, "total").ToString("0.00", CultureInfo.InvariantCulture) : "CallScriptSync failed.";
             total.Text = cartTotal;
         }

@@ -7,11 +7,3 @@ public const int Versions=101, Find=102, FindStop=103, Status=104;
 public const int D1PushOrders=110, D2PushInbox=120, D2OrderUpdated=121, D3LoadNotes=130, D3RequestNotes=131, D3PushMap=132, D3PushCalendar=133, D3PushResults=134, D4Step=140, D5SetPolicy=150, D5Back=151, D5Forward=152, D5Route=153, D5State=154, D6Render=160, D6SavePdf=161, D6Capture=162, D6PrintDialog=163, ViewPdf=165, D7Open=170, D7PdfToolbar=171, D8Cancel=180, D9SignIn=190, D9Session=191, D9Clear=192, D10Theme=200, D10Reveal=201, D11Import=210, D11PriceChanged=211, D11AddToCart=212;
 public const int InfoEngineVersion=1, InfoBaseline=2, InfoUserData=3, InfoControlVersion=4, InfoRuntimeVersion=5, InfoOutputFolder=6;
 }}
-namespace LiteView2Showcase.Engine {
-// The demos' names for Api's action numbers.
-internal static class Cmd {
-public const int Customer=Api.D3LoadNotes, Save=Api.D3RequestNotes, Countries=Api.D3PushMap, Calendar=Api.D3PushCalendar, SearchList=Api.D3PushResults, Step=Api.D4Step;
-}
-internal static class Op {
-public const int SignIn=Api.D9SignIn, Cookies=Api.D9Session, ClearCookies=Api.D9Clear, Theme=Api.D10Theme, Files=Api.D10Reveal, Import=Api.D11Import, Reprice=Api.D11PriceChanged, Cart=Api.D11AddToCart;
-}}

@@ -92,7 +92,7 @@ namespace LiteView2Showcase.Tests
         {
             var d = app.Open<D04Portal>(4);
             var v = app.On(() => d.Views[0]);
-            Func<string, string, IDictionary<string, object>> step = (s, value) => Wait(() => v.Run(Cmd.Step, Json.Obj("step", s, "value", value)));
+            Func<string, string, IDictionary<string, object>> step = (s, value) => Wait(() => v.Run(Api.D4Step, Json.Obj("step", s, "value", value)));
             Assert.True(Json.B(step("signin.user", "harborpoint"), "ok"));
             Assert.True(Json.B(step("signin.password", "wrong"), "ok"));
             var r = step("signin.submit", "");
