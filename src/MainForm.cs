@@ -18,17 +18,17 @@ namespace LiteView2Showcase
         // Demos grouped so the nav builds by group.
         public static readonly (int id, string group, string title)[] Catalogue =
         {
-            (1, "Start here", "Customer 360"),
-            (2, "Talk to the Web", "Order Approvals"),
-            (11, "Data & UI", "Web Data → Sheet"),
-            (3, "Data & UI", "Modern Controls"),
-            (10, "Data & UI", "Local Web App"),
-            (4, "Automate", "Supplier Portal"),
-            (5, "Control", "Navigation Policy"),
-            (8, "Control", "Downloads"),
-            (9, "Control", "Profiles & Guest"),
-            (6, "Output", "Invoice → PDF"),
-            (7, "Output", "Attachments"),
+            (Api.DemoCustomer360, "Start here", "Customer 360"),
+            (Api.DemoApprovals, "Talk to the Web", "Order Approvals"),
+            (Api.DemoCatalogue, "Data & UI", "Web Data → Sheet"),
+            (Api.DemoControls, "Data & UI", "Modern Controls"),
+            (Api.DemoLocalApp, "Data & UI", "Local Web App"),
+            (Api.DemoPortal, "Automate", "Supplier Portal"),
+            (Api.DemoPolicy, "Control", "Navigation Policy"),
+            (Api.DemoDownloads, "Control", "Downloads"),
+            (Api.DemoProfiles, "Control", "Profiles & Guest"),
+            (Api.DemoInvoice, "Output", "Invoice → PDF"),
+            (Api.DemoAttachments, "Output", "Attachments"),
         };
 
         Tour tour;
@@ -96,10 +96,10 @@ namespace LiteView2Showcase
                 BeginInvoke(new Action(() => OpenPopup(route)));
             };
             Theme.Changed += () => { top.Invalidate(true); ribbon.Invalidate(); UpdateBehind(); };
-            stControl.Text = "LiteView2 " + Native.Info(4);
-            stRuntime.Text = "WebView2 " + Native.Info(5);
+            stControl.Text = "LiteView2 " + Native.Info(Api.InfoControlVersion);
+            stRuntime.Text = "WebView2 " + Native.Info(Api.InfoRuntimeVersion);
 
-            Shown += (s, e) => OpenDemo(1);
+            Shown += (s, e) => OpenDemo(Api.DemoCustomer360);
         }
 
         // ---- top bar: brand + the definitive lens switch ----
@@ -200,46 +200,46 @@ namespace LiteView2Showcase
             // Talk to the Web
             ribbon.AddTab(new RibbonTab("Talk to the Web",
                 new RibbonGroup("Two-way",
-                    Demo("Customer 360", "customer", 1),
-                    Demo("Approvals", "approve", 2)),
+                    Demo("Customer 360", "customer", Api.DemoCustomer360),
+                    Demo("Approvals", "approve", Api.DemoApprovals)),
                 new RibbonGroup("Bridge",
-                    Demo("Call JavaScript\nas an Object", "vba", 11))));
+                    Demo("Call JavaScript\nas an Object", "vba", Api.DemoCatalogue))));
 
             // Data & UI
             ribbon.AddTab(new RibbonTab("Data & UI",
                 new RibbonGroup("Show data",
-                    Demo("Web Data →\nTable/Sheet", "import", 11)),
+                    Demo("Web Data →\nTable/Sheet", "import", Api.DemoCatalogue)),
                 new RibbonGroup("Modern UI",
-                    Demo("Modern\nControls", "controls", 3)),
+                    Demo("Modern\nControls", "controls", Api.DemoControls)),
                 new RibbonGroup("Ship it",
-                    Demo("Local Web\nApp", "app", 10))));
+                    Demo("Local Web\nApp", "app", Api.DemoLocalApp))));
 
             // Automate
             ribbon.AddTab(new RibbonTab("Automate",
                 new RibbonGroup("Portals",
-                    Demo("Supplier\nPortal", "portal", 4)),
+                    Demo("Supplier\nPortal", "portal", Api.DemoPortal)),
                 new RibbonGroup("Extract",
                     new RibbonButton("Read Price\nList", "price", async () =>
                     {
-                        OpenDemo(4);
-                        if (open[4] is D04Portal d) await d.ReadPrices();
+                        OpenDemo(Api.DemoPortal);
+                        if (open[Api.DemoPortal] is D04Portal d) await d.ReadPrices();
                     }))));
 
             // Control
             ribbon.AddTab(new RibbonTab("Control",
                 new RibbonGroup("Navigation",
-                    Demo("Navigation\nPolicy", "shield", 5)),
+                    Demo("Navigation\nPolicy", "shield", Api.DemoPolicy)),
                 new RibbonGroup("Files",
-                    Demo("Downloads", "download", 8)),
+                    Demo("Downloads", "download", Api.DemoDownloads)),
                 new RibbonGroup("Sessions",
-                    Demo("Profiles &\nGuest", "profiles", 9))));
+                    Demo("Profiles &\nGuest", "profiles", Api.DemoProfiles))));
 
             // Output
             ribbon.AddTab(new RibbonTab("Output",
                 new RibbonGroup("Reports",
-                    Demo("Invoice →\nPDF", "invoice", 6)),
+                    Demo("Invoice →\nPDF", "invoice", Api.DemoInvoice)),
                 new RibbonGroup("Documents",
-                    Demo("Attachments\nViewer", "attach", 7))));
+                    Demo("Attachments\nViewer", "attach", Api.DemoAttachments))));
 
             // Developer
             ribbon.AddTab(new RibbonTab("Developer",
@@ -266,16 +266,16 @@ namespace LiteView2Showcase
         {
             switch (id)
             {
-                case 1: return new D01Customer360();
-                case 2: return new D02Approvals();
-                case 3: return new D03Controls();
-                case 4: return new D04Portal();
-                case 5: return new D05Policy(null);
-                case 6: return new D06Invoice();
-                case 7: return new D07Attachments();
-                case 8: return new D08Downloads();
-                case 9: return new D09Profiles();
-                case 10: return new D10LocalApp();
+                case Api.DemoCustomer360: return new D01Customer360();
+                case Api.DemoApprovals: return new D02Approvals();
+                case Api.DemoControls: return new D03Controls();
+                case Api.DemoPortal: return new D04Portal();
+                case Api.DemoPolicy: return new D05Policy(null);
+                case Api.DemoInvoice: return new D06Invoice();
+                case Api.DemoAttachments: return new D07Attachments();
+                case Api.DemoDownloads: return new D08Downloads();
+                case Api.DemoProfiles: return new D09Profiles();
+                case Api.DemoLocalApp: return new D10LocalApp();
                 default: return new D11WebToSheet();
             }
         }
@@ -321,7 +321,7 @@ namespace LiteView2Showcase
             foreach (var d in tabs.Pages.ToList()) tabs.Close(d);
             open.Clear();
             DemoBase.Data = new HarborPoint();
-            OpenDemo(1);
+            OpenDemo(Api.DemoCustomer360);
             stReady.Text = "Demo data reset.";
         }
 

@@ -51,7 +51,7 @@ namespace LiteView2Showcase
                 return 1;
             }
 
-            if (string.IsNullOrEmpty(Native.Info(5)))
+            if (string.IsNullOrEmpty(Native.Info(Api.InfoRuntimeVersion)))
             {
                 Application.Run(new RuntimeMissingForm());
                 return 2;

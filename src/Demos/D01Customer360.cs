@@ -40,12 +40,12 @@ namespace LiteView2Showcase.Demos
         }
         public D01Customer360()
         {
-            view = NewEngine(1, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoCustomer360, "LiteView2Ctrl1");
             view.WebMessage += OnWeb;
             InitLayout(430, new SurfaceFrame(view));
         }
 
-        public override int Id { get { return 1; } }
+        public override int Id { get { return Api.DemoCustomer360; } }
         public override string Title { get { return "Customer 360"; } }
         public override string What
         {
@@ -213,7 +213,7 @@ namespace LiteView2Showcase.Demos
                     return scope.Contains(o.Customer) && o.Date >= from && o.Date <= to;
                 })
                 .Select((Func<Order, IDictionary<string, object>>)HarborPoint.OrderRow);
-            view.Run(110, Json.Rows(rows));
+            view.Run(Api.D1PushOrders, Json.Rows(rows));
         }
 
         void OnWeb(EngineView v, string evt, IDictionary<string, object> payload)

@@ -38,12 +38,12 @@ namespace LiteView2Showcase.Demos
                 .OrderBy(delegate(Order o) { return o.Id; }).ToList();
             foreach (var o in rows.Take(9)) o.Status = "Pending";
 
-            view = NewEngine(2, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoApprovals, "LiteView2Ctrl1");
             view.WebMessage += OnWeb;
             InitLayout(520, new SurfaceFrame(view));
         }
 
-        public override int Id { get { return 2; } }
+        public override int Id { get { return Api.DemoApprovals; } }
         public override string Title { get { return "Order Approvals"; } }
         public override string What
         {
@@ -134,14 +134,14 @@ namespace LiteView2Showcase.Demos
             grid.Rows[row].Cells["Status"].Selected = true;
             building = false;
             last.Text = "Order #" + o.Id + ": " + status + "  (" + how + ")";
-            view.Run(121, Json.Obj(HarborPoint.InboxRow(o)));
+            view.Run(Api.D2OrderUpdated, Json.Obj(HarborPoint.InboxRow(o)));
         }
 
         void OnWeb(EngineView v, string evt, IDictionary<string, object> p)
         {
             if (evt == "ready")
             {
-                view.Run(120, Json.Rows(rows.Select((Func<Order, IDictionary<string, object>>)HarborPoint.InboxRow)));
+                view.Run(Api.D2PushInbox, Json.Rows(rows.Select((Func<Order, IDictionary<string, object>>)HarborPoint.InboxRow)));
                 return;
             }
             var o = rows.FirstOrDefault(delegate(Order x) { return x.Id == (int)Json.N(p, "id"); });

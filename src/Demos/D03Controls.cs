@@ -32,13 +32,13 @@ namespace LiteView2Showcase.Demos
         public D03Controls() : base()
         {
             customer = Data.CustomerById(10482);
-            view = NewEngine(3, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoControls, "LiteView2Ctrl1");
             view.WebMessage += OnWeb;
             InitLayout(380, new SurfaceFrame(view, null));
         }
 
         public override string TestState => saved == null ? "" : saved.Text;
-        public override int Id { get { return 3; } }
+        public override int Id { get { return Api.DemoControls; } }
         public override string Title { get { return "Modern Controls"; } }
         public override string What { get { return "Four web controls bound to the host's data. Save asks the page with FireJsEvent \"saveNotes\"; the page answers with lv.send and the host stores the HTML. Map clicks, calendar drags and search keystrokes arrive as WebMessageReceived."; } }
         public override string[] EventProcs { get { return new[] { "WebMessageReceived" }; } }

@@ -42,7 +42,7 @@ namespace LiteView2Showcase.Demos
 
         public D04Portal() : base()
         {
-            view = NewEngine(4, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoPortal, "LiteView2Ctrl1");
             InitLayout(470, new SurfaceFrame(view, "the supplier's web portal, driven by your code"));
         }
 
@@ -50,7 +50,7 @@ namespace LiteView2Showcase.Demos
         {
             get { return supplierRef + (prices != null && prices.Rows.Count > 0 ? " prices=" + prices.Rows.Count : ""); }
         }
-        public override int Id { get { return 4; } }
+        public override int Id { get { return Api.DemoPortal; } }
         public override string Title { get { return "Supplier Portal"; } }
         public override string What { get { return "Submit fills the supplier's web form from the purchase order, one field at a time (SetElementValueById, SelectOptionById, SetCheckboxById, ClickElementById), waits for the confirmation (WaitForElement) and reads it back (GetElementTextById)."; } }
         public override string[] EventProcs { get { return new[] { "WebViewReady", "DOMContentLoaded" }; } }
@@ -131,7 +131,7 @@ namespace LiteView2Showcase.Demos
         /// <summary>Open the portal (fresh session) and sign in as the buyer.</summary>
         private async Task<bool> SignIn(int of)
         {
-            view.Load(4);
+            view.Load(Api.DemoPortal);
             await WaitWeb(view, "ready");
             return await Step(1, of, "signin.user", "harborpoint")
                 && await Pace()

@@ -11,7 +11,7 @@ namespace LiteView2Showcase.Demos
     // 5 - Navigation policy & pop-ups: NavigationStarting gating, blocked resources, find-in-page.
     internal sealed class D05Policy : DemoBase
     {
-        public override int Id { get { return 5; } }
+        public override int Id { get { return Api.DemoPolicy; } }
         public override string Title { get { return route != null ? "Pop-up: " + route.Substring(route.LastIndexOf('/') + 1) : "Navigation Policy"; } }
         public override string What { get { return "Every navigation raises NavigationStarting and every pop-up NewWindowRequested; the host's policy decides with Cancel. Trackers are refused in WebResourceRequested and counted (BlockedRequestCount)."; } }
         public override string[] EventProcs { get { return new[] { "NavigationStarting", "NewWindowRequested", "WebResourceRequested", "SourceChanged" }; } }
@@ -23,9 +23,9 @@ namespace LiteView2Showcase.Demos
             {
                 return new RibbonTab("Demo Tools",
                     new RibbonGroup("Navigate",
-                        new RibbonButton("Back", "back", delegate { view.Run(151, null); }),
-                        new RibbonButton("Forward", "forward", delegate { view.Run(152, null); }),
-                        new RibbonButton("Refresh", "refresh", delegate { view.Load(5); })),
+                        new RibbonButton("Back", "back", delegate { view.Run(Api.D5Back, null); }),
+                        new RibbonButton("Forward", "forward", delegate { view.Run(Api.D5Forward, null); }),
+                        new RibbonButton("Refresh", "refresh", delegate { view.Load(Api.DemoPolicy); })),
                     new RibbonGroup("Find",
                         new RibbonButton("Find", "find", delegate { if (findBox != null) findBox.Focus(); })));
             }
@@ -43,7 +43,7 @@ namespace LiteView2Showcase.Demos
         public D05Policy(string popupRoute = null)
         {
             route = popupRoute;
-            view = NewEngine(5, "LiteView2Ctrl1", 0);
+            view = NewEngine(Api.DemoPolicy, "LiteView2Ctrl1", Api.ProfileDefault);
             view.WebMessage += delegate(EngineView v, string e, IDictionary<string, object> p) { if (e == "ready") OnReady(); };
             view.ProductEvent += OnProduct;
             InitLayout(330, new SurfaceFrame(view, null));
@@ -69,7 +69,7 @@ namespace LiteView2Showcase.Demos
             findResult = new Label { AutoSize = true, Font = Theme.Small, Margin = new Padding(0, 7, 0, 0) };
             var findBtn = HostUi.Button("Find", delegate
             {
-                if (findBox.Text.Trim().Length > 0) view.Run(102, findBox.Text.Trim());
+                if (findBox.Text.Trim().Length > 0) view.Run(Api.Find, findBox.Text.Trim());
             });
             findBox.KeyDown += delegate(object s, KeyEventArgs e)
             {
@@ -85,13 +85,13 @@ namespace LiteView2Showcase.Demos
 
         private void SendPolicy()
         {
-            view.Run(150, Json.Obj("allowPartner", allowPartner, "popups", popups == 0 ? "view" : popups == 1 ? "tab" : "block"));
+            view.Run(Api.D5SetPolicy, Json.Obj("allowPartner", allowPartner, "popups", popups == 0 ? "view" : popups == 1 ? "tab" : "block"));
         }
 
         private void OnReady()
         {
             SendPolicy();
-            if (route != null) view.Run(153, route);
+            if (route != null) view.Run(Api.D5Route, route);
         }
 
         private void OnProduct(EngineView v, string name, IDictionary<string, object> j)
@@ -120,7 +120,7 @@ namespace LiteView2Showcase.Demos
 
         private async void RefreshState()
         {
-            var s = await view.Run(154, null);
+            var s = await view.Run(Api.D5State, null);
             if (Ok(s)) trackers.Text = "Tracker requests blocked: " + blocked + "   (BlockedRequestCount " + Json.S(s, "blockedRequestCount") + ")";
         }
     }

@@ -15,7 +15,7 @@ namespace LiteView2Showcase.Demos
     // 6 - Invoice -> PDF: PrintToPdfWithSettings + PrintToPdfCompleted, a second LiteView2, captures.
     internal sealed class D06Invoice : DemoBase
     {
-        public override int Id { get { return 6; } }
+        public override int Id { get { return Api.DemoInvoice; } }
         public override string Title { get { return "Invoice → PDF"; } }
         public override string What { get { return "Select an order: PushRecordset renders the invoice. Save PDF calls PrintToPdfWithSettings; when PrintToPdfCompleted fires, a second LiteView2 on the same form shows the file. Capture and Print… use CaptureScreenshot and ShowPrintDialog."; } }
         public override string[] EventProcs { get { return new[] { "WebMessageReceived", "PrintToPdfCompleted", "CaptureScreenshotCompleted" }; } }
@@ -30,7 +30,7 @@ namespace LiteView2Showcase.Demos
                         new RibbonButton("Preview", "refresh", delegate { Render(); }),
                         new RibbonButton("Save PDF", "pdf", async delegate { await SavePdf(); }),
                         new RibbonButton("Capture", "capture", delegate { CaptureNow(); }),
-                        new RibbonButton("Print…", "print", delegate { invoice.Run(163, null); }),
+                        new RibbonButton("Print…", "print", delegate { invoice.Run(Api.D6PrintDialog, null); }),
                         new RibbonButton("Batch PDFs", "batch", async delegate { await Batch(); }),
                         new RibbonButton("Open Folder", "folder", OpenFolder)));
             }
@@ -52,8 +52,8 @@ namespace LiteView2Showcase.Demos
         {
             orders = Data.Orders.OrderByDescending(delegate(Order o) { return o.Id; }).Take(30).ToList();
             current = orders[0];
-            invoice = NewEngine(6, "LiteView2Ctrl1", 0);
-            viewer = NewEngine(12, "LiteView2Ctrl2", 0);
+            invoice = NewEngine(Api.DemoInvoice, "LiteView2Ctrl1", Api.ProfileDefault);
+            viewer = NewEngine(Api.DemoPdfViewer, "LiteView2Ctrl2", Api.ProfileDefault);
             invoice.WebMessage += delegate(EngineView v, string e, IDictionary<string, object> p) { if (e == "ready") Render(); };
             invoice.ProductEvent += OnInvoiceEvent;
             var split = new SplitContainer { Dock = DockStyle.Fill, SplitterWidth = 6, BackColor = Theme.Window };
@@ -106,7 +106,7 @@ namespace LiteView2Showcase.Demos
 
         private void Render()
         {
-            invoice.Run(160, Json.Rows(HarborPoint.InvoiceRows(current)));
+            invoice.Run(Api.D6Render, Json.Rows(HarborPoint.InvoiceRows(current)));
         }
 
         public async Task SavePdf()
@@ -120,20 +120,20 @@ namespace LiteView2Showcase.Demos
         private async Task<bool> SaveOne(Order o)
         {
             var done = WaitProduct(invoice, "PrintToPdfCompleted", 25000);
-            var res = await invoice.Run(161, Json.Obj("orderId", o.Id, "orientation", orientation.ToLowerInvariant(), "margins", margins.ToLowerInvariant()));
+            var res = await invoice.Run(Api.D6SavePdf, Json.Obj("orderId", o.Id, "orientation", orientation.ToLowerInvariant(), "margins", margins.ToLowerInvariant()));
             if (!Ok(res)) { status.Text = "PrintToPdfWithSettings failed."; return false; }
             var d = await done;
             if (d == null || !B(d, "success")) { status.Text = "The PDF was not written."; return false; }
             string path = S(d, "path");
             files.Items.Insert(0, Path.GetFileName(path) + "   " + (new FileInfo(path).Length / 1024.0).ToString("0.0") + " KB");
             status.Text = "Saved " + Path.GetFileName(path) + ". PrintToPdfCompleted fired; the second control shows it.";
-            await viewer.Run(165, Json.Obj("orderId", o.Id));
+            await viewer.Run(Api.ViewPdf, Json.Obj("orderId", o.Id));
             return true;
         }
 
         private void CaptureNow()
         {
-            invoice.Run(162, Json.Obj("orderId", current.Id));
+            invoice.Run(Api.D6Capture, Json.Obj("orderId", current.Id));
         }
 
         private void OnInvoiceEvent(EngineView v, string name, IDictionary<string, object> j)
@@ -178,7 +178,7 @@ namespace LiteView2Showcase.Demos
 
         private void OpenFolder()
         {
-            string dir = Path.Combine(Native.Info(6), "output");
+            string dir = Path.Combine(Native.Info(Api.InfoOutputFolder), "output");
             if (Directory.Exists(dir)) System.Diagnostics.Process.Start("explorer.exe", "\"" + dir + "\"");
         }
     }

@@ -12,7 +12,7 @@ namespace LiteView2Showcase.Demos
     //     WebView2's own viewer shows PDF/image; the PDF toolbar is set by the host.
     internal sealed class D07Attachments : DemoBase
     {
-        public override int Id { get { return 7; } }
+        public override int Id { get { return Api.DemoAttachments; } }
         public override string Title { get { return "Attachments"; } }
         public override string What { get { return "Click an attachment: the host points LiteView2 at the file with SetLocalContentRoot and NavigateToLocalFile, and WebView2's own viewer shows the PDF or image. The host trims the PDF toolbar with HiddenPdfToolbarItems."; } }
         public override string[] EventProcs { get { return new[] { "NavigationCompleted" }; } }
@@ -27,7 +27,7 @@ namespace LiteView2Showcase.Demos
 
         public D07Attachments()
         {
-            view = NewEngine(7, "LiteView2Ctrl1", 0);
+            view = NewEngine(Api.DemoAttachments, "LiteView2Ctrl1", Api.ProfileDefault);
             view.ProductEvent += delegate(EngineView v, string n, IDictionary<string, object> j)
             {
                 if (n == "NavigationCompleted" && B(j, "success") && currentIndex >= 0 && showing != null) showing.Text = "Showing: " + Names[currentIndex];
@@ -51,7 +51,7 @@ namespace LiteView2Showcase.Demos
             EventHandler sync = async delegate
             {
                 hidden = (hideSave.Checked ? 1 | 4 : 0) | (hidePrint.Checked ? 2 : 0);
-                await view.Run(171, hidden.ToString());
+                await view.Run(Api.D7PdfToolbar, hidden.ToString());
                 if (currentIndex == 0) Open(0); // reopen the PDF so the toolbar change applies
             };
             hideSave.CheckedChanged += sync;
@@ -71,7 +71,7 @@ namespace LiteView2Showcase.Demos
             if (index < 0) return;
             currentIndex = index;
             if (showing != null) showing.Text = "Opening " + Names[index] + " ...";
-            if (!Ok(await view.Run(170, index.ToString())) && showing != null) showing.Text = "Could not open the attachment.";
+            if (!Ok(await view.Run(Api.D7Open, index.ToString())) && showing != null) showing.Text = "Could not open the attachment.";
         }
 
         private static readonly string[] Names =

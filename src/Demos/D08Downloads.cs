@@ -13,7 +13,7 @@ namespace LiteView2Showcase.Demos
     // 8 — DownloadStarting chooses the file, DownloadCompleted files it away.
     internal sealed class D08Downloads : DemoBase
     {
-        public override int Id { get { return 8; } }
+        public override int Id { get { return Api.DemoDownloads; } }
         public override string Title { get { return "Downloads"; } }
         public override string What { get { return "Click Download in the web: DownloadStarting lets the host choose the file's path and name (resultFilePath) with the browser's download bar hidden; DownloadCompleted tells the host it can import the file."; } }
         public override string[] EventProcs { get { return new[] { "DownloadStarting", "DownloadCompleted" }; } }
@@ -27,7 +27,7 @@ namespace LiteView2Showcase.Demos
 
         public D08Downloads()
         {
-            view = NewEngine(8, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoDownloads, "LiteView2Ctrl1");
             view.ProductEvent += OnProduct;
             InitLayout(470, new SurfaceFrame(view));
         }
@@ -42,7 +42,7 @@ namespace LiteView2Showcase.Demos
             var imp = HostUi.Button("Import selected CSV", delegate { Import(); });
             var open = HostUi.Button("Open folder", delegate
             {
-                string dir = Path.Combine(Native.Info(6), "inbox");
+                string dir = Path.Combine(Native.Info(Api.InfoOutputFolder), "inbox");
                 if (Directory.Exists(dir)) Process.Start("explorer.exe", "\"" + dir + "\"");
             });
             Host.Body.Controls.Add(imported);

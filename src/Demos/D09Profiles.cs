@@ -11,7 +11,7 @@ namespace LiteView2Showcase.Demos
     // 9 — Profiles & InPrivate, shown as three separate views.
     internal sealed class D09Profiles : DemoBase
     {
-        public override int Id { get { return 9; } }
+        public override int Id { get { return Api.DemoProfiles; } }
         public override string Title { get { return "Profiles & Guest"; } }
         public override string What { get { return "Three views of the same portal, each with its own cookie jar. Sign in differently in each: the host sets and reads the session cookie (SetCookie, GetCookies). Reload keeps each session; the Guest forgets everything when reopened."; } }
         public override string[] EventProcs { get { return new[] { "WebMessageReceived" }; } }
@@ -31,9 +31,9 @@ namespace LiteView2Showcase.Demos
         {
             panes = new[]
             {
-                new Pane { Name = "Sales", Profile = 1 },
-                new Pane { Name = "Admin", Profile = 2 },
-                new Pane { Name = "Guest (InPrivate-like)", Profile = 3 }
+                new Pane { Name = "Sales", Profile = Api.ProfileSales },
+                new Pane { Name = "Admin", Profile = Api.ProfileAdmin },
+                new Pane { Name = "Guest (InPrivate-like)", Profile = Api.ProfileGuest }
             };
             for (int i = 0; i < 3; i++) grid3.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 33.3f));
             grid3.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
@@ -45,7 +45,7 @@ namespace LiteView2Showcase.Demos
         private void CreatePane(int i)
         {
             var p = panes[i];
-            p.View = NewEngine(9, "LiteView2Ctrl" + (i + 1), p.Profile);
+            p.View = NewEngine(Api.DemoProfiles, "LiteView2Ctrl" + (i + 1), p.Profile);
             p.View.WebMessage += async delegate(EngineView v, string e, IDictionary<string, object> payload)
             {
                 if (e == "ready") ShowCookies(p, await v.Run(Api.D9Session));
@@ -86,7 +86,7 @@ namespace LiteView2Showcase.Demos
             Host.Body.Controls.Add(HostUi.Row(HostUi.Button("Sign in Admin as Ada", delegate { SignIn(panes[1], "Ada Admin"); }, 200)));
             Host.Body.Controls.Add(HostUi.Row(HostUi.Button("Reload all three", delegate
             {
-                foreach (var p in panes) p.View.Load(9);
+                foreach (var p in panes) p.View.Load(Api.DemoProfiles);
                 info.Text = "Reloaded: each view kept its own session.";
             }, 200)));
             Host.Body.Controls.Add(HostUi.Row(HostUi.Button("Clear Admin only", async delegate

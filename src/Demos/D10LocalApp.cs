@@ -11,7 +11,7 @@ namespace LiteView2Showcase.Demos
     // 10 — A multi-tab web app from four plain files with a Light/Dark switch.
     internal sealed class D10LocalApp : DemoBase
     {
-        public override int Id { get { return 10; } }
+        public override int Id { get { return Api.DemoLocalApp; } }
         public override string Title { get { return "Local Web App"; } }
         public override string What { get { return "A multi-tab web app made of four plain files. In your application they sit in a web folder next to your database and LiteView2 serves them as https://lv2.example/ (SetLocalContentRoot). Light / Dark: the host sends the theme with PostWebMessageAsJson."; } }
         public override string[] EventProcs { get { return new[] { "WebViewReady" }; } }
@@ -38,7 +38,7 @@ namespace LiteView2Showcase.Demos
 
         public D10LocalApp()
         {
-            view = NewEngine(10, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoLocalApp, "LiteView2Ctrl1");
             InitLayout(400, new SurfaceFrame(view, "your app's own UI (plain HTML, CSS and JS files)"));
         }
 

@@ -14,7 +14,7 @@ namespace LiteView2Showcase.Demos
     // object returns the cart total.
     internal sealed class D11WebToSheet : DemoBase
     {
-        public override int Id { get { return 11; } }
+        public override int Id { get { return Api.DemoCatalogue; } }
         public override string Title { get { return "Web Data → Sheet"; } }
         public override string What { get { return "Import runs ExecuteScript(\"getRows()\") and JsonToRowArray: the whole catalogue lands in the sheet in one call (row 1 = headers). Edit a price: FireJsEvent updates the web. Add 2 to cart: BindScriptObject + CallScriptSync return the cart total as a number."; } }
         public override string[] EventProcs { get { return new string[0]; } }
@@ -32,7 +32,7 @@ namespace LiteView2Showcase.Demos
 
         public D11WebToSheet()
         {
-            view = NewEngine(11, "LiteView2Ctrl1");
+            view = NewEngine(Api.DemoCatalogue, "LiteView2Ctrl1");
             InitLayout(520, new SurfaceFrame(view));
         }
 

@@ -128,7 +128,7 @@ namespace LiteView2Showcase.Demos
         /// <summary>Runs after the Host GUI or grids exist.</summary>
         protected virtual void AfterHostBuilt() { }
 
-        protected EngineView NewEngine(int demo, string controlName = "LiteView2Ctrl1", int profile = 0)
+        protected EngineView NewEngine(int demo, string controlName = "LiteView2Ctrl1", int profile = Api.ProfileDefault)
         {
             EngineView v = new EngineView(demo, profile, controlName);
             v.Failed += delegate(EngineView s, string msg) { Status("LiteView2 surface: " + msg); };

@@ -43,7 +43,7 @@ namespace LiteView2Showcase.Engine
         private readonly Queue<Pending> queue = new Queue<Pending>();
         private Pending running;
 
-        public EngineView(int demo, int profile = 0, string controlName = "LiteView2Ctrl1")
+        public EngineView(int demo, int profile = Api.ProfileDefault, string controlName = "LiteView2Ctrl1")
         {
             Demo = demo; Profile = profile; ControlName = controlName;
             BackColor = Color.White;
@@ -125,12 +125,12 @@ namespace LiteView2Showcase.Engine
             var j = Json.Parse(data);
             switch (eventId)
             {
-                case 1: // engine ready
+                case Api.EvReady: // engine ready
                     IsReady = true;
                     if (Demo > 0) Native.LoadDemo(engine, Demo);
                     break;
 
-                case 2: // web message
+                case Api.EvWeb: // web message
                     var m = Json.Parse(Json.S(j, "message"));
                     // Only messages sent as {"__lv":"send",...} are reported; "ready" marks the page as
                     // able to take queued actions.
@@ -144,7 +144,7 @@ namespace LiteView2Showcase.Engine
                     }
                     break;
 
-                case 3: // product event
+                case Api.EvProduct: // product event
                     {
                         var name = Json.S(j, "event") ?? "";
                         var detail = ProductDetail(name, j);
@@ -153,22 +153,22 @@ namespace LiteView2Showcase.Engine
                     }
                     break;
 
-                case 4: // app push
+                case Api.EvTrace: // app push
                     Raise(true, Json.S(j, "member"), Json.S(j, "detail"));
                     break;
 
-                case 5: // action done
+                case Api.EvResult: // action done
                     if (running != null) { var p = running; running = null; p.Done.TrySetResult(j ?? new Dictionary<string, object>()); Pump(); }
                     break;
 
-                case 6: // error
+                case Api.EvFailed: // error
                     if (Json.S(j, "event") == "CreateFailed" && !retried)
                     {
                         retried = true;
                         lock (Views) Views.Remove(engine);
                         Native.Destroy(engine);
                         engine = 0; IsReady = false;
-                        Create(4);
+                        Create(Api.ProfileIsolated);
                         return;
                     }
                     if (Failed != null) Failed(this, Json.S(j, "event") + " " + Json.S(j, "message"));

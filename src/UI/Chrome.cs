@@ -187,8 +187,8 @@ namespace LiteView2Showcase.UI
                     + "trial to put it on your own Access, Excel or VB6 forms."
                     + "\n\nHarbor Point Supply and every name, order and figure in this showcase are fictional."
                     + "\n\nAccess, Excel and Visual Basic 6 are Microsoft products; this showcase is an independent demonstration."
-                    + "\n\nLiteView2 " + Native.Info(4) + "   ·   WebView2 runtime " + Native.Info(5)
-                    + "\n" + Native.Info(1) + "   ·   engine baseline " + Short(Native.Info(2)) + "\n© Solvodor",
+                    + "\n\nLiteView2 " + Native.Info(Api.InfoControlVersion) + "   ·   WebView2 runtime " + Native.Info(Api.InfoRuntimeVersion)
+                    + "\n" + Native.Info(Api.InfoEngineVersion) + "   ·   engine baseline " + Short(Native.Info(Api.InfoBaseline)) + "\n© Solvodor",
             };
             var okRow = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 50, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(12, 8, 12, 8) };
             var ok = new Button { Text = "Close", Width = 90, Height = 30, DialogResult = DialogResult.OK };
@@ -266,17 +266,17 @@ namespace LiteView2Showcase.UI
         /// <summary>The gallery's eleven demos; the number is the demo chosen.</summary>
         private static readonly (int id, string title, string desc, string icon)[] Cards =
         {
-            (1, "Customer 360", "Select in the form, the web dashboard redraws; click in the web, the form follows.", "customer"),
-            (2, "Order Approvals", "A web inbox that changes data; the host table stays the record of truth.", "approve"),
-            (3, "Modern Controls", "Rich text, an offline map, a drag-and-drop calendar, instant search.", "controls"),
-            (4, "Supplier Portal", "The form fills a supplier's web portal field by field and reads the result.", "portal"),
-            (5, "Navigation Policy", "Your app decides where the web view may go, and where pop-ups land.", "shield"),
-            (6, "Invoice → PDF", "HTML as your report engine: PDF, print and capture.", "invoice"),
-            (7, "Attachments", "PDFs and images inline, with no separate PDF control.", "attach"),
-            (8, "Downloads", "The host decides where each download goes, then imports it.", "download"),
-            (9, "Profiles & Guest", "Separate sessions side by side, and a guest that forgets.", "profiles"),
-            (10, "Local Web App", "A modern UI shipped as plain files next to your database.", "app"),
-            (11, "Web Data → Sheet", "A whole web table into a sheet in one call; page objects as methods.", "import"),
+            (Api.DemoCustomer360, "Customer 360", "Select in the form, the web dashboard redraws; click in the web, the form follows.", "customer"),
+            (Api.DemoApprovals, "Order Approvals", "A web inbox that changes data; the host table stays the record of truth.", "approve"),
+            (Api.DemoControls, "Modern Controls", "Rich text, an offline map, a drag-and-drop calendar, instant search.", "controls"),
+            (Api.DemoPortal, "Supplier Portal", "The form fills a supplier's web portal field by field and reads the result.", "portal"),
+            (Api.DemoPolicy, "Navigation Policy", "Your app decides where the web view may go, and where pop-ups land.", "shield"),
+            (Api.DemoInvoice, "Invoice → PDF", "HTML as your report engine: PDF, print and capture.", "invoice"),
+            (Api.DemoAttachments, "Attachments", "PDFs and images inline, with no separate PDF control.", "attach"),
+            (Api.DemoDownloads, "Downloads", "The host decides where each download goes, then imports it.", "download"),
+            (Api.DemoProfiles, "Profiles & Guest", "Separate sessions side by side, and a guest that forgets.", "profiles"),
+            (Api.DemoLocalApp, "Local Web App", "A modern UI shipped as plain files next to your database.", "app"),
+            (Api.DemoCatalogue, "Web Data → Sheet", "A whole web table into a sheet in one call; page objects as methods.", "import"),
         };
 
         public GalleryForm()

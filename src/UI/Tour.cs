@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using LiteView2Showcase.Engine;
 
 namespace LiteView2Showcase.UI
 {
@@ -76,13 +77,13 @@ namespace LiteView2Showcase.UI
 
             // 1
             steps.Add(new Step { Caption = "This is an Access-style form. The right half is where the LiteView2 control sits on your form: the host pushes data in, the web page talks back.",
-                Run = async delegate { form.SetLens(Lens.Access); Demo<LiteView2Showcase.Demos.D01Customer360>(1).ResetFilters(); await Task.Delay(10); } });
+                Run = async delegate { form.SetLens(Lens.Access); Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360).ResetFilters(); await Task.Delay(10); } });
 
             // 2
             steps.Add(new Step { Caption = "The form selects three customers, one after another. Each time the dashboard redraws: App → Web  PushRecordset → renderOrders (watch the event strip).",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(1);
+                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360);
                     for (int i = 0; i < 3 && !disposed; i++) { d.SelectCustomerAt(i * 3); await Task.Delay(1600); }
                 } });
 
@@ -90,7 +91,7 @@ namespace LiteView2Showcase.UI
             steps.Add(new Step { Caption = "Your turn: click a country bar in the web chart (Revenue by country). The form filters its list: Web → App  WebMessageReceived  event=drill.",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(1);
+                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360);
                     d.ResetFilters();
                     bool clicked = await Wait(d.Surface, "drill", 60000);
                     if (clicked && !disposed && index == 2)
@@ -99,14 +100,14 @@ namespace LiteView2Showcase.UI
 
             // 4
             steps.Add(new Step { Caption = "Show VBA: about a dozen lines - one PushRecordset and one WebMessageReceived handler. That is all it takes.",
-                Run = async delegate { form.OpenDemo(1); form.Behind.ShowVba(true); await Task.Delay(10); } });
+                Run = async delegate { form.OpenDemo(Api.DemoCustomer360); form.Behind.ShowVba(true); await Task.Delay(10); } });
 
             // 5
             steps.Add(new Step { Caption = "Automate: the form fills the supplier's web portal from the purchase order, field by field, submits, and reads the confirmation number back into the form.",
                 Run = async delegate
                 {
                     form.Behind.ShowVba(false);
-                    var d = Demo<LiteView2Showcase.Demos.D04Portal>(4);
+                    var d = Demo<LiteView2Showcase.Demos.D04Portal>(Api.DemoPortal);
                     await Task.Delay(1500);
                     await d.Submit();
                 } });
@@ -115,22 +116,22 @@ namespace LiteView2Showcase.UI
             steps.Add(new Step { Caption = "Output: the invoice is HTML. Save PDF writes a real PDF, and a second LiteView2 on the same form shows it.",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D06Invoice>(6);
+                    var d = Demo<LiteView2Showcase.Demos.D06Invoice>(Api.DemoInvoice);
                     await Task.Delay(2500);
                     await d.SavePdf();
                 } });
 
             // 7
             steps.Add(new Step { Caption = "Control: click \"Industry news (outside site)\" - the app blocks it with its own message. Click the pop-up link - it lands in a new host tab. Your application stays in charge.",
-                Run = async delegate { form.OpenDemo(5); await Task.Delay(10); } });
+                Run = async delegate { form.OpenDemo(Api.DemoPolicy); await Task.Delay(10); } });
 
             // 8
             steps.Add(new Step { Caption = "The reveal: every page you saw is plain HTML, CSS and JavaScript shipped inside this application - no web server, no internet. In your app it is a web folder next to your database.",
-                Run = async delegate { var d = Demo<LiteView2Showcase.Demos.D10LocalApp>(10); await Task.Delay(1500); d.Reveal(); } });
+                Run = async delegate { var d = Demo<LiteView2Showcase.Demos.D10LocalApp>(Api.DemoLocalApp); await Task.Delay(1500); d.Reveal(); } });
 
             // 9
             steps.Add(new Step { Caption = "Same engine, your host: the Customer 360 form again, now in the Excel VBA lens - a worksheet beside the same dashboard, and Show VBA writes to a Range.",
-                Run = async delegate { form.SetLens(Lens.Excel); form.OpenDemo(1); form.Behind.ShowVba(true); await Task.Delay(10); } });
+                Run = async delegate { form.SetLens(Lens.Excel); form.OpenDemo(Api.DemoCustomer360); form.Behind.ShowVba(true); await Task.Delay(10); } });
 
             // 10
             steps.Add(new Step { Caption = "Get the developer trial and put LiteView2 on your own Access, Excel or VB6 forms. The Show VBA code uses the real, public LiteView2 API. (Ribbon: Home ▸ Get the Developer Trial.)",
