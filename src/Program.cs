@@ -34,7 +34,7 @@ namespace LiteView2Showcase
             int prv = Array.IndexOf(args, "--preview-runtime-missing");
             if (prv >= 0 && prv + 1 < args.Length)
             {
-                UI.RuntimeMissingForm.Preview(args[prv + 1]);
+                RuntimeMissingForm.Preview(args[prv + 1]);
                 return 0;
             }
 

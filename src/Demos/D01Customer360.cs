@@ -187,7 +187,7 @@ namespace LiteView2Showcase.Demos
                 sheet.Fill(new[] { "Customer", "Country", "City", "Revenue" },
                     list.Select(delegate(Customer c)
                     {
-                        return (object[])new object[] { c.Name, c.Country, c.City,
+                        return new object[] { c.Name, c.Country, c.City,
                             HarborPoint.Money(Data.Orders.Where(delegate(Order o) { return o.Customer == c; })
                                 .Sum(delegate(Order o) { return o.Total; })) };
                     }), new[] { "Revenue" });
@@ -212,7 +212,7 @@ namespace LiteView2Showcase.Demos
                 {
                     return scope.Contains(o.Customer) && o.Date >= from && o.Date <= to;
                 })
-                .Select((Func<Order, IDictionary<string, object>>)HarborPoint.OrderRow);
+                .Select(HarborPoint.OrderRow);
             view.Run(Api.D1PushOrders, Json.Rows(rows));
         }
 

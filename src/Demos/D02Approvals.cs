@@ -66,7 +66,7 @@ namespace LiteView2Showcase.Demos
                 new[] { "Orders", "Approvals" });
             grid = new SheetGrid { Dock = DockStyle.Fill };
             grid.Fill(new[] { "Order", "Customer", "Total", "Status", "Stamp" },
-                rows.Select((Func<Order, object[]>)delegate(Order o)
+                rows.Select(delegate(Order o)
                 {
                     return new object[] { o.Id, o.Customer.Name, HarborPoint.Money(o.Total),
                         o.Status, o.Stamp ?? "" };
@@ -82,7 +82,7 @@ namespace LiteView2Showcase.Demos
                 FlatStyle = FlatStyle.Flat,
                 DisplayStyleForCurrentCellOnly = true
             };
-            combo.Items.AddRange((object[])Statuses);
+            combo.Items.AddRange(Statuses);
             grid.Columns.RemoveAt(at);
             grid.Columns.Insert(at, combo);
             for (int r = 0; r < grid.Rows.Count; r++)
@@ -141,7 +141,7 @@ namespace LiteView2Showcase.Demos
         {
             if (evt == "ready")
             {
-                view.Run(Api.D2PushInbox, Json.Rows(rows.Select((Func<Order, IDictionary<string, object>>)HarborPoint.InboxRow)));
+                view.Run(Api.D2PushInbox, Json.Rows(rows.Select(HarborPoint.InboxRow)));
                 return;
             }
             var o = rows.FirstOrDefault(delegate(Order x) { return x.Id == (int)Json.N(p, "id"); });

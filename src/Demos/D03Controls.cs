@@ -29,7 +29,7 @@ namespace LiteView2Showcase.Demos
         private ListBox deliveries;
         private bool building;
 
-        public D03Controls() : base()
+        public D03Controls()
         {
             customer = Data.CustomerById(10482);
             view = NewEngine(Api.DemoControls, "LiteView2Ctrl1");
@@ -123,7 +123,7 @@ namespace LiteView2Showcase.Demos
         {
             LoadCustomer();
             view.Run(Api.D3PushMap, Json.Rows(Data.Orders.GroupBy(o => o.Customer.Country).Select(g =>
-                (IDictionary<string, object>)new Dictionary<string, object>
+                new Dictionary<string, object>
                 { { "Country", g.Key },
                   { "Code", g.First().Customer.Code },
                   { "Revenue", Math.Round(g.Sum(o => o.Total)) } })));
@@ -133,7 +133,7 @@ namespace LiteView2Showcase.Demos
         private void PushCalendar()
         {
             view.Run(Api.D3PushCalendar, Json.Rows(October().Select(o =>
-                (IDictionary<string, object>)new Dictionary<string, object>
+                new Dictionary<string, object>
                 { { "OrderID", o.Id },
                   { "Customer", o.Customer.Name.Split(' ')[0] },
                   { "DeliveryDate", o.Delivery.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) },

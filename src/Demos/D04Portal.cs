@@ -40,7 +40,7 @@ namespace LiteView2Showcase.Demos
         private Button submit, read;
         private bool busy;
 
-        public D04Portal() : base()
+        public D04Portal()
         {
             view = NewEngine(Api.DemoPortal, "LiteView2Ctrl1");
             InitLayout(470, new SurfaceFrame(view, "the supplier's web portal, driven by your code"));

@@ -56,7 +56,7 @@ namespace LiteView2Showcase.Demos
         private void Refresh2()
         {
             if (grid == null || grid.IsDisposed) return;
-            grid.Fill(new[] { "File", "Type", "Size", "Status", "Saved to" }, downloads.Select(d => (object[])d.Cast<object>().ToArray()), "Size");
+            grid.Fill(new[] { "File", "Type", "Size", "Status", "Saved to" }, downloads.Select(d => d.Cast<object>().ToArray()), "Size");
         }
 
         private void OnProduct(EngineView v, string name, IDictionary<string, object> j)
@@ -90,7 +90,7 @@ namespace LiteView2Showcase.Demos
             { info.Text = "Only the CSV downloads can be imported here."; return; }
             var lines = File.ReadAllLines(path).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')).ToList();
             if (lines.Count < 2) return;
-            imported.Fill(lines[0], lines.Skip(1).Select(l => (object[])l.Cast<object>().ToArray()), null);
+            imported.Fill(lines[0], lines.Skip(1).Select(l => l.Cast<object>().ToArray()), null);
             info.Text = "Imported " + (lines.Count - 1).ToString() + " rows from " + d[0] + ".";
         }
     }

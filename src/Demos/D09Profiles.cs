@@ -52,7 +52,7 @@ namespace LiteView2Showcase.Demos
                 else if (e == "signin") SignIn(p, Json.S(payload, "user"));
             };
             var frame = new SurfaceFrame(p.View, p.Name + " view") { Dock = DockStyle.Fill };
-            p.Cookies = new Label { Dock = DockStyle.Fill, Font = Theme.Small, BackColor = System.Drawing.Color.White, BorderStyle = BorderStyle.FixedSingle, Text = "cookies: (none)", Padding = new System.Windows.Forms.Padding(4) };
+            p.Cookies = new Label { Dock = DockStyle.Fill, Font = Theme.Small, BackColor = System.Drawing.Color.White, BorderStyle = BorderStyle.FixedSingle, Text = "cookies: (none)", Padding = new Padding(4) };
             var old = grid3.GetControlFromPosition(i, 0);
             if (old != null) { grid3.Controls.Remove(old); old.Dispose(); }
             var oldc = grid3.GetControlFromPosition(i, 1);

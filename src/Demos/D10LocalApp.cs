@@ -18,7 +18,7 @@ namespace LiteView2Showcase.Demos
         public override string Note { get { return "In the showcase the four files are embedded in its engine. The theme uses PostWebMessageAsJson because PreferredColorScheme does not work in the current LiteView2 build."; } }
         public override string TestState { get { return files != null ? files.Items.Count.ToString() + " files" : ""; } }
 
-        public override UI.RibbonTab Tools
+        public override RibbonTab Tools
         {
             get
             {

@@ -45,7 +45,7 @@ namespace LiteView2Showcase.Demos
             sheet.SelectionChanged += delegate
             {
                 if (sheet.CurrentCell != null && Theme.Lens == Lens.Excel)
-                    Host.Formula.Text = ((char)('A' + sheet.CurrentCell.ColumnIndex)).ToString() + ((sheet.CurrentCell.RowIndex + 1)).ToString() + "    " + Convert.ToString(sheet.CurrentCell.Value);
+                    Host.Formula.Text = ((char)('A' + sheet.CurrentCell.ColumnIndex)).ToString() + (sheet.CurrentCell.RowIndex + 1).ToString() + "    " + Convert.ToString(sheet.CurrentCell.Value);
             };
             total = new Label { Dock = DockStyle.Top, Height = 26, Font = new System.Drawing.Font(Theme.HostFont, System.Drawing.FontStyle.Bold), ForeColor = Theme.Accent, TextAlign = System.Drawing.ContentAlignment.MiddleLeft, Text = cartTotal };
             note = new Label { Dock = DockStyle.Top, Height = 22, Font = Theme.Small, ForeColor = Theme.Muted };
@@ -77,7 +77,7 @@ namespace LiteView2Showcase.Demos
             building = true;
             Fill();
             building = false;
-            note.Text = ((imported.Length - 1)).ToString() + " rows in one call. JsonToRowArray returned a " + Json.S(r, "lowerBound") + "-based array; row 1 = headers.";
+            note.Text = (imported.Length - 1).ToString() + " rows in one call. JsonToRowArray returned a " + Json.S(r, "lowerBound") + "-based array; row 1 = headers.";
             Status("Imported " + (imported.Length - 1).ToString() + " catalogue rows with JsonToRowArray");
         }
 

@@ -26,7 +26,7 @@ namespace LiteView2Showcase.Demos
                 while (stack.Count > 0)
                 {
                     Control c = stack.Pop();
-                    if (c is EngineView) r.Add((EngineView)c);
+                    if (c is EngineView v) r.Add(v);
                     foreach (Control child in c.Controls) stack.Push(child);
                 }
                 r.Sort(delegate(EngineView a, EngineView b)

@@ -32,7 +32,7 @@ namespace LiteView2Showcase.Engine
         public event Action<EngineView, string, IDictionary<string, object>> WebMessage;
         public event Action<EngineView, string, IDictionary<string, object>> ProductEvent;
         public event Action<EngineView, string> Failed;
-        public static event Action<EngineView, Engine.Crossing> Crossed;
+        public static event Action<EngineView, Crossing> Crossed;
 
         private sealed class Pending
         {

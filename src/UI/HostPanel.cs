@@ -35,7 +35,7 @@ namespace LiteView2Showcase.UI
                     foreach (var s in sheetTabs ?? new[] { "Sheet1" })
                     {
                         var t = new Label { Text = s, Left = tx, Top = 0, Height = 24, AutoSize = false };
-                        var sz = System.Windows.Forms.TextRenderer.MeasureText(s, Theme.Small);
+                        var sz = TextRenderer.MeasureText(s, Theme.Small);
                         t.Width = sz.Width + 22; t.TextAlign = System.Drawing.ContentAlignment.MiddleCenter; t.Font = Theme.Small;
                         if (tx == 34) { t.BackColor = System.Drawing.Color.White; t.ForeColor = Theme.Accent; t.Font = new System.Drawing.Font("Segoe UI", 8f, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Underline); }
                         tabsBar.Controls.Add(t); tx += t.Width + 2;
@@ -51,7 +51,7 @@ namespace LiteView2Showcase.UI
                     {
                         using (var b = new System.Drawing.Drawing2D.LinearGradientBrush(cap.ClientRectangle, System.Drawing.Color.FromArgb(10, 36, 106), System.Drawing.Color.FromArgb(166, 202, 240), 0f))
                             e.Graphics.FillRectangle(b, cap.ClientRectangle);
-                        System.Windows.Forms.TextRenderer.DrawText(e.Graphics, cap.Text, cap.Font, cap.ClientRectangle, System.Drawing.Color.White, System.Windows.Forms.TextFormatFlags.VerticalCenter);
+                        TextRenderer.DrawText(e.Graphics, cap.Text, cap.Font, cap.ClientRectangle, System.Drawing.Color.White, TextFormatFlags.VerticalCenter);
                     };
                     var toolbar = new Panel { Dock = DockStyle.Top, Height = 28, BackColor = System.Drawing.Color.FromArgb(236, 233, 216), BorderStyle = BorderStyle.Fixed3D };
                     int bx = 4;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using LiteView2Showcase.Demos;
 using LiteView2Showcase.Engine;
 
 namespace LiteView2Showcase.UI
@@ -66,7 +67,7 @@ namespace LiteView2Showcase.UI
             BuildSteps();
         }
 
-        private T Demo<T>(int id) where T : LiteView2Showcase.Demos.DemoBase
+        private T Demo<T>(int id) where T : DemoBase
         {
             return form.OpenDemo(id) as T;
         }
@@ -77,13 +78,13 @@ namespace LiteView2Showcase.UI
 
             // 1
             steps.Add(new Step { Caption = "This is an Access-style form. The right half is where the LiteView2 control sits on your form: the host pushes data in, the web page talks back.",
-                Run = async delegate { form.SetLens(Lens.Access); Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360).ResetFilters(); await Task.Delay(10); } });
+                Run = async delegate { form.SetLens(Lens.Access); Demo<D01Customer360>(Api.DemoCustomer360).ResetFilters(); await Task.Delay(10); } });
 
             // 2
             steps.Add(new Step { Caption = "The form selects three customers, one after another. Each time the dashboard redraws: App → Web  PushRecordset → renderOrders (watch the event strip).",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360);
+                    var d = Demo<D01Customer360>(Api.DemoCustomer360);
                     for (int i = 0; i < 3 && !disposed; i++) { d.SelectCustomerAt(i * 3); await Task.Delay(1600); }
                 } });
 
@@ -91,7 +92,7 @@ namespace LiteView2Showcase.UI
             steps.Add(new Step { Caption = "Your turn: click a country bar in the web chart (Revenue by country). The form filters its list: Web → App  WebMessageReceived  event=drill.",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D01Customer360>(Api.DemoCustomer360);
+                    var d = Demo<D01Customer360>(Api.DemoCustomer360);
                     d.ResetFilters();
                     bool clicked = await Wait(d.Surface, "drill", 60000);
                     if (clicked && !disposed && index == 2)
@@ -107,7 +108,7 @@ namespace LiteView2Showcase.UI
                 Run = async delegate
                 {
                     form.Behind.ShowVba(false);
-                    var d = Demo<LiteView2Showcase.Demos.D04Portal>(Api.DemoPortal);
+                    var d = Demo<D04Portal>(Api.DemoPortal);
                     await Task.Delay(1500);
                     await d.Submit();
                 } });
@@ -116,7 +117,7 @@ namespace LiteView2Showcase.UI
             steps.Add(new Step { Caption = "Output: the invoice is HTML. Save PDF writes a real PDF, and a second LiteView2 on the same form shows it.",
                 Run = async delegate
                 {
-                    var d = Demo<LiteView2Showcase.Demos.D06Invoice>(Api.DemoInvoice);
+                    var d = Demo<D06Invoice>(Api.DemoInvoice);
                     await Task.Delay(2500);
                     await d.SavePdf();
                 } });
@@ -127,7 +128,7 @@ namespace LiteView2Showcase.UI
 
             // 8
             steps.Add(new Step { Caption = "The reveal: every page you saw is plain HTML, CSS and JavaScript shipped inside this application - no web server, no internet. In your app it is a web folder next to your database.",
-                Run = async delegate { var d = Demo<LiteView2Showcase.Demos.D10LocalApp>(Api.DemoLocalApp); await Task.Delay(1500); d.Reveal(); } });
+                Run = async delegate { var d = Demo<D10LocalApp>(Api.DemoLocalApp); await Task.Delay(1500); d.Reveal(); } });
 
             // 9
             steps.Add(new Step { Caption = "Same engine, your host: the Customer 360 form again, now in the Excel VBA lens - a worksheet beside the same dashboard, and Show VBA writes to a Range.",
@@ -138,12 +139,12 @@ namespace LiteView2Showcase.UI
                 Run = async delegate { form.Behind.ShowVba(false); await Task.Delay(10); } });
         }
 
-        private static Task<bool> Wait(Engine.EngineView v, string evt, int ms)
+        private static Task<bool> Wait(EngineView v, string evt, int ms)
         {
             var tcs = new TaskCompletionSource<bool>();
-            Action<Engine.EngineView, string, IDictionary<string, object>> h = null;
+            Action<EngineView, string, IDictionary<string, object>> h = null;
             var t = new Timer { Interval = ms };
-            h = delegate(Engine.EngineView s, string e, IDictionary<string, object> p)
+            h = delegate(EngineView s, string e, IDictionary<string, object> p)
             {
                 if (e == evt) { v.WebMessage -= h; t.Stop(); t.Dispose(); tcs.TrySetResult(true); }
             };
