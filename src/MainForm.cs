@@ -343,7 +343,7 @@ namespace LiteView2Showcase
         public BehindPane Behind => behind;
         public EventStrip Strip => strip;
 
-        public void CenterToScreenPublic()
+        public void CenterOnScreen()
         {
             CenterToScreen();
         }

@@ -54,7 +54,7 @@ namespace LiteView2Showcase
 
         private async Task Run()
         {
-            form.CenterToScreenPublic();
+            form.CenterOnScreen();
             foreach (var c in MainForm.Catalogue)
             {
                 DemoBase d = form.OpenDemo(c.id);
@@ -78,7 +78,7 @@ namespace LiteView2Showcase
             form.StartTour();
             Tour tour = form.ActiveTour;
             Check("tour has ten steps", tour.Count == 10, tour.Count.ToString());
-            Check("tour buttons lie in its bar", tour.BackButtonVisible);
+            Check("tour buttons lie in its bar", tour.ButtonsInBar);
             while (!tour.Ended)
             {
                 int step = tour.Index;

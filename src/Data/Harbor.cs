@@ -169,10 +169,10 @@ namespace LiteView2Showcase.Data
                 }
             }
             all.Sort((a, b) => a.Date.CompareTo(b.Date));
-            int base_ = 5000;
+            int nextId = 5000;
             foreach (Order o in all)
             {
-                o.Id = base_++;
+                o.Id = nextId++;
                 int age = (Today - o.Date).Days;
                 o.Status = age > 40 ? "Paid" : age > 14 ? "Shipped" : age > 6 ? "Open" : "Pending";
                 o.Due = o.Date.AddDays(30);

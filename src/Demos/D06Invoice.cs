@@ -70,12 +70,12 @@ namespace LiteView2Showcase.Demos
             foreach (var o in orders) list.Items.Add(o.Id + "   " + o.Customer.Name);
             list.SelectedIndex = orders.IndexOf(current);
             list.SelectedIndexChanged += delegate { if (list.SelectedIndex >= 0) { current = orders[list.SelectedIndex]; Render(); } };
-            var o2 = HostUi.Combo(new[] { "Portrait", "Landscape" }, 100);
-            o2.SelectedItem = orientation;
-            o2.SelectedIndexChanged += delegate { orientation = (string)o2.SelectedItem; };
-            var m2 = HostUi.Combo(new[] { "Normal", "Narrow", "Wide" }, 100);
-            m2.SelectedItem = margins;
-            m2.SelectedIndexChanged += delegate { margins = (string)m2.SelectedItem; };
+            var orientationBox = HostUi.Combo(new[] { "Portrait", "Landscape" }, 100);
+            orientationBox.SelectedItem = orientation;
+            orientationBox.SelectedIndexChanged += delegate { orientation = (string)orientationBox.SelectedItem; };
+            var marginsBox = HostUi.Combo(new[] { "Normal", "Narrow", "Wide" }, 100);
+            marginsBox.SelectedItem = margins;
+            marginsBox.SelectedIndexChanged += delegate { margins = (string)marginsBox.SelectedItem; };
             var pdf = HostUi.Button("Save PDF", async delegate { await SavePdf(); });
             var cap = HostUi.Button("Capture", delegate { CaptureNow(); });
             var bat = HostUi.Button("Batch PDFs", async delegate { await Batch(); });
@@ -84,7 +84,7 @@ namespace LiteView2Showcase.Demos
             status = new Label { Dock = DockStyle.Top, Height = 36, Font = Theme.Small, ForeColor = Theme.Accent };
             var sized = new Control[]
             {
-                HostUi.Fields(("Orientation", o2), ("Margins", m2)),
+                HostUi.Fields(("Orientation", orientationBox), ("Margins", marginsBox)),
                 HostUi.Row(pdf, cap, bat),
                 new Label { Dock = DockStyle.Top, Height = 20, Text = "Orders", Font = new Font(Theme.HostFont, FontStyle.Bold) },
                 list, status,

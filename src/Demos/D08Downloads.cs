@@ -50,10 +50,10 @@ namespace LiteView2Showcase.Demos
             Host.Body.Controls.Add(HostUi.Row(imp, open));
             Host.Body.Controls.Add(grid);
             Host.Body.Controls.Add(new Label { Dock = DockStyle.Top, Height = 22, Text = "Downloads (filed by the host)", Font = new System.Drawing.Font(Theme.HostFont, System.Drawing.FontStyle.Bold), TextAlign = System.Drawing.ContentAlignment.BottomLeft });
-            Refresh2();
+            RefreshGrid();
         }
 
-        private void Refresh2()
+        private void RefreshGrid()
         {
             if (grid == null || grid.IsDisposed) return;
             grid.Fill(new[] { "File", "Type", "Size", "Status", "Saved to" }, downloads.Select(d => d.Cast<object>().ToArray()), "Size");
@@ -66,7 +66,7 @@ namespace LiteView2Showcase.Demos
                 if (Json.B(j, "cancel")) return;
                 string path = Json.S(j, "resultFilePath") ?? "";
                 downloads.Add(new[] { Path.GetFileName(path), Json.S(j, "mimeType"), "", "Started", Path.GetDirectoryName(path) });
-                Refresh2();
+                RefreshGrid();
             }
             else if (name == "DownloadCompleted")
             {
@@ -75,7 +75,7 @@ namespace LiteView2Showcase.Demos
                 if (d == null) return;
                 d[3] = Json.B(j, "success") ? "Completed" : "Failed";
                 d[2] = File.Exists(path) ? new FileInfo(path).Length.ToString() + " B" : "";
-                Refresh2();
+                RefreshGrid();
                 if (grid.Rows.Count > 0) { grid.ClearSelection(); grid.Rows[grid.Rows.Count - 1].Selected = true; }
                 info.Text = d[0] + " is ready. Import it into the table?";
             }

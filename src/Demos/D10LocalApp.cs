@@ -24,8 +24,8 @@ namespace LiteView2Showcase.Demos
             {
                 return new RibbonTab("Demo Tools",
                     new RibbonGroup("Theme",
-                        new RibbonButton("Light", "theme", delegate { Theme2("light"); }),
-                        new RibbonButton("Dark", "theme", delegate { Theme2("dark"); })),
+                        new RibbonButton("Light", "theme", delegate { SendTheme("light"); }),
+                        new RibbonButton("Dark", "theme", delegate { SendTheme("dark"); })),
                     new RibbonGroup("Files",
                         new RibbonButton("Reveal", "reveal", () => Reveal())));
             }
@@ -56,12 +56,12 @@ namespace LiteView2Showcase.Demos
             Host.Body.Controls.Add(files);
             Host.Body.Controls.Add(HostUi.Row(
                 HostUi.Button("Reveal the files", delegate { Reveal(); }),
-                HostUi.Button("Light", delegate { Theme2("light"); }),
-                HostUi.Button("Dark", delegate { Theme2("dark"); })));
+                HostUi.Button("Light", delegate { SendTheme("light"); }),
+                HostUi.Button("Dark", delegate { SendTheme("dark"); })));
             Host.Body.Controls.Add(mapping);
         }
 
-        private void Theme2(string t) { view.Run(Api.D10Theme, t); }
+        private void SendTheme(string t) { view.Run(Api.D10Theme, t); }
 
         public async void Reveal()
         {

@@ -60,9 +60,9 @@ namespace LiteView2Showcase.UI
                         else { toolbar.Controls.Add(new Label { Text = item, Left = bx, Top = 4, Width = 42, Height = 18, TextAlign = System.Drawing.ContentAlignment.MiddleCenter, BorderStyle = BorderStyle.None, Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f) }); bx += 44; }
                     header = new Panel { Dock = DockStyle.Top, Height = 22 + 28 };
                     header.Controls.Add(toolbar); header.Controls.Add(cap);
-                    var nav2 = new Panel { Dock = DockStyle.Bottom, Height = 28, BackColor = System.Drawing.Color.FromArgb(236, 233, 216) };
-                    nav2.Controls.Add(new Label { Text = "|◀  ◀   Data1   ▶  ▶|", Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft, Padding = new Padding(8, 0, 0, 0), BorderStyle = BorderStyle.Fixed3D, Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f) });
-                    footer = nav2;
+                    var dataBar = new Panel { Dock = DockStyle.Bottom, Height = 28, BackColor = System.Drawing.Color.FromArgb(236, 233, 216) };
+                    dataBar.Controls.Add(new Label { Text = "|◀  ◀   Data1   ▶  ▶|", Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft, Padding = new Padding(8, 0, 0, 0), BorderStyle = BorderStyle.Fixed3D, Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f) });
+                    footer = dataBar;
                     break;
                 default:
                     var band = new Label { Dock = DockStyle.Top, Height = 30, Text = "   " + formName + "  ·  " + caption,

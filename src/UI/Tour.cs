@@ -31,7 +31,7 @@ namespace LiteView2Showcase.UI
         public bool Ended { get { return disposed; } }
         public Task Running { get { return running; } }
         public void Next() { Go(index + 1); }
-        public bool BackButtonVisible
+        public bool ButtonsInBar
         {
             get
             {
