@@ -36,7 +36,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void Customer360DrillFiltersTheFormAndTheSelectedCustomersOrdersArePushed()
         {
-            var d = app.Open<D01Customer360>(1);
+            var d = app.Open<D01Customer360>(Api.DemoCustomer360);
             Assert.True(app.Until(() => d.TestState.Contains("drill=France")), d.TestState);
             app.On(() => { d.SelectCustomerAt(1); d.SelectCustomerAt(0); });
             string name = app.On(() => d.TestState).Replace(" drill=France", "");
@@ -49,7 +49,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void ApprovalsStatusChangedInTheDatasheetReachesTheWebCard()
         {
-            var d = app.Open<D02Approvals>(2);
+            var d = app.Open<D02Approvals>(Api.DemoApprovals);
             var grid = app.On(() => App.Find<SheetGrid>(d).Single());
             int id = app.On(() => (int)grid.Rows[grid.FirstDataRow].Cells["Order"].Value);
             app.On(() => grid.Rows[grid.FirstDataRow].Cells["Status"].Value = "On hold");
@@ -60,7 +60,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void ModernControlsSaveNotesRoundTripFillsTheMemo()
         {
-            var d = app.Open<D03Controls>(3);
+            var d = app.Open<D03Controls>(Api.DemoControls);
             string notes = DemoBase.Data.CustomerById(10482).Notes;
             app.Click(d, "Save notes");
             Assert.True(app.Until(() => d.TestState.StartsWith("Saved ")), d.TestState);
@@ -78,7 +78,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void SupplierPortalSubmitBringsTheReferenceBackAndReadsThePriceList()
         {
-            var d = app.Open<D04Portal>(4);
+            var d = app.Open<D04Portal>(Api.DemoPortal);
             Wait(() => d.Submit());
             Assert.Matches(@"^NG-2026-\d{5}$", app.On(() => d.TestState));
             Wait(() => d.ReadPrices());
@@ -90,7 +90,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void SupplierPortalStopsAtSignInWithAWrongPassword()
         {
-            var d = app.Open<D04Portal>(4);
+            var d = app.Open<D04Portal>(Api.DemoPortal);
             var v = app.On(() => d.Views[0]);
             Func<string, string, IDictionary<string, object>> step = (s, value) => Wait(() => v.Run(Api.D4Step, Json.Obj("step", s, "value", value)));
             Assert.True(Json.B(step("signin.user", "harborpoint"), "ok"));
@@ -104,7 +104,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void NavigationPolicyBlocksAnOutsideLinkCountsTheTrackerAndOpensAPopupTab()
         {
-            var d = app.Open<D05Policy>(5);
+            var d = app.Open<D05Policy>(Api.DemoPolicy);
             Assert.True(app.Until(() => d.TestState.StartsWith("Blocked by company policy: https://news.example/industry")), d.TestState);
             Assert.True(app.Until(() => d.TestState.EndsWith("Tracker requests blocked: 1   (BlockedRequestCount 2)")), d.TestState);
             try
@@ -119,11 +119,11 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void InvoiceSavePdfWritesTheInvoiceAndTheListShowsIt()
         {
-            var d = app.Open<D06Invoice>(6);
+            var d = app.Open<D06Invoice>(Api.DemoInvoice);
             int id = DemoBase.Data.Orders.Max(o => o.Id);
             Wait(() => d.SavePdf());
             Assert.StartsWith("invoice-" + id + ".pdf", app.On(() => d.TestState));
-            string pdf = File.ReadAllText(Path.Combine(Native.Info(6), "output", "invoice-" + id + ".pdf"));
+            string pdf = File.ReadAllText(Path.Combine(Native.Info(Api.InfoOutputFolder), "output", "invoice-" + id + ".pdf"));
             Assert.StartsWith("%PDF-", pdf);
             Assert.Contains("INV-26-" + id, pdf);
             // another order picked while the batch waits: its first save fails, and none is counted
@@ -135,7 +135,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void AttachmentsShowsTheChosenFile()
         {
-            var d = app.Open<D07Attachments>(7);
+            var d = app.Open<D07Attachments>(Api.DemoAttachments);
             app.On(() => App.Find<ListBox>(d).Single().SelectedIndex = 1);
             Assert.True(app.Until(() => d.TestState == "Showing: Product photo  (PNG)"), d.TestState);
         }
@@ -143,7 +143,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void DownloadsFilesTheCsvAndImportsItIntoTheTable()
         {
-            var d = app.Open<D08Downloads>(8);
+            var d = app.Open<D08Downloads>(Api.DemoDownloads);
             Assert.True(app.Until(() => d.TestState == "price-list.csv Completed"), d.TestState);
             app.Click(d, "Import selected CSV");
             var imported = app.On(() => App.Find<SheetGrid>(d).Single(g => g.Dock == DockStyle.Fill));
@@ -154,7 +154,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void ProfilesKeepTheirSessionOnReloadAndTheGuestForgetsWhenReopened()
         {
-            var d = app.Open<D09Profiles>(9);
+            var d = app.Open<D09Profiles>(Api.DemoProfiles);
             app.Click(d, "Sign in Sales as Sam");
             Assert.True(app.Until(() => d.TestState.StartsWith("Sales: cookies: session=sess_sam-sales")), d.TestState);
             Assert.True(app.Until(() => d.TestState.Contains("Guest (InPrivate-like): cookies: session=sess_gus-guest")), d.TestState);
@@ -169,7 +169,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void LocalWebAppRevealListsItsFourFiles()
         {
-            var d = app.Open<D10LocalApp>(10);
+            var d = app.Open<D10LocalApp>(Api.DemoLocalApp);
             app.On(() => d.Reveal());
             Assert.True(app.Until(() => d.TestState == "4 files"), d.TestState);
             var names = app.On(() => App.Find<ListView>(d).Single().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
@@ -180,7 +180,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void WebToSheetImportsRepricesAndTotalsTheCart()
         {
-            var d = app.Open<D11WebToSheet>(11);
+            var d = app.Open<D11WebToSheet>(Api.DemoCatalogue);
             Wait(() => d.Import());
             Assert.StartsWith("9 rows", app.On(() => d.TestState));
             var sheet = app.On(() => App.Find<SheetGrid>(d).Single());

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LiteView2Showcase.Demos;
+using LiteView2Showcase.Engine;
 using LiteView2Showcase.UI;
 using Xunit;
 
@@ -61,7 +62,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void ShowVbaColoursCommentsButNotAQuoteInsideAString()
         {
-            app.Open<D01Customer360>(1);
+            app.Open<D01Customer360>(Api.DemoCustomer360);
             try
             {
                 var colours = app.On(() =>
@@ -90,7 +91,7 @@ namespace LiteView2Showcase.Tests
         [Fact]
         public void HostLensRebuildsTheOpenDemosFormInThatLook()
         {
-            var d = app.Open<D01Customer360>(1);
+            var d = app.Open<D01Customer360>(Api.DemoCustomer360);
             Assert.True(app.Until(() => d.TestState.Contains("drill=France")));   // the page's click has come
             app.On(() => d.SelectCustomerAt(2));
             string selected = app.On(() => d.TestState);
