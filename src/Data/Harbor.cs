@@ -223,6 +223,6 @@ namespace LiteView2Showcase.Data
 
         /// <summary>Euro display money text with thousands separators.</summary>
         public static string Money(double v) { return "€" + v.ToString("#,##0", CultureInfo.InvariantCulture); }
-        public static string Money2(double v) { return "€" + v.ToString("#,##0.00", CultureInfo.InvariantCulture); }
+        public static string MoneyCents(double v) { return "€" + v.ToString("#,##0.00", CultureInfo.InvariantCulture); }
     }
 }

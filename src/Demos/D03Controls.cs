@@ -180,7 +180,7 @@ namespace LiteView2Showcase.Demos
                         foreach (Customer c in Data.Customers.Where(c => c.Name.ToLowerInvariant().Contains(q) || c.City.ToLowerInvariant().Contains(q)).Take(6))
                             rows.Add(new Dictionary<string, object> { { "Kind", "Customer" }, { "Name", c.Name }, { "Detail", c.City + ", " + c.Country } });
                         foreach (Product x in Data.Products.Where(x => x.Name.ToLowerInvariant().Contains(q) || x.Sku.ToLowerInvariant().Contains(q)).Take(4))
-                            rows.Add(new Dictionary<string, object> { { "Kind", "Product" }, { "Name", x.Name }, { "Detail", x.Sku + "  " + HarborPoint.Money2(x.Price) } });
+                            rows.Add(new Dictionary<string, object> { { "Kind", "Product" }, { "Name", x.Name }, { "Detail", x.Sku + "  " + HarborPoint.MoneyCents(x.Price) } });
                     }
                     view.Run(Api.D3PushResults, Json.Rows(rows));
                     break;

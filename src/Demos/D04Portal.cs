@@ -88,7 +88,7 @@ namespace LiteView2Showcase.Demos
             };
             var order = new SheetGrid { Dock = DockStyle.Top, Height = 150 };
             order.Fill(new[] { "Item", "Description", "Qty", "Price", "Amount" },
-                lines.Select(l => new object[] { l.sku, l.description, l.qty, HarborPoint.Money2(l.unit), HarborPoint.Money2(l.qty * l.unit) }),
+                lines.Select(l => new object[] { l.sku, l.description, l.qty, HarborPoint.MoneyCents(l.unit), HarborPoint.MoneyCents(l.qty * l.unit) }),
                 "Qty", "Price", "Amount");
             prices = new SheetGrid { Dock = DockStyle.Fill };
             Host.Body.Controls.Add(prices);
@@ -104,7 +104,7 @@ namespace LiteView2Showcase.Demos
             Host.Body.Controls.Add(new Label
             {
                 Dock = DockStyle.Top, Height = 22,
-                Text = "Lines: " + lines.Length + "  ·  Total " + HarborPoint.Money2(Total),
+                Text = "Lines: " + lines.Length + "  ·  Total " + HarborPoint.MoneyCents(Total),
                 Font = Theme.HostFont, TextAlign = System.Drawing.ContentAlignment.BottomLeft
             });
             Host.Body.Controls.Add(order);
