@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using LiteView2Showcase.Data;
 using LiteView2Showcase.Demos;
 using LiteView2Showcase.Engine;
+using LiteView2Showcase.UI;
 using Xunit;
 
 namespace LiteView2Showcase.Tests
@@ -62,6 +63,17 @@ namespace LiteView2Showcase.Tests
         }
 
         internal MainForm Form { get { return form; } }
+
+        // Runs a check in another host lens and switches back to Access, whether the check passes or not.
+        internal void InLens(Lens lens, Action check)
+        {
+            try
+            {
+                On(() => form.SetLens(lens));
+                check();
+            }
+            finally { On(() => form.SetLens(Lens.Access)); }
+        }
 
         internal IEnumerable<Crossing> Strip { get { return On(() => form.Strip.Items.ToList()); } }
 

@@ -67,12 +67,7 @@ namespace LiteView2Showcase.Tests
             Assert.StartsWith("Saved " + notes.Length + " characters", app.On(() => d.TestState));
             Assert.True(app.On(() => App.Find<TextBox>(d).Any(t => t.Text == notes)));
             Assert.True(app.Until(() => App.Find<Label>(d).Any(l => l.Text == "Filter from the web map: Germany")));
-            try
-            {
-                app.On(() => app.Form.SetLens(Lens.VB6));
-                Assert.True(app.On(() => App.Find<Label>(d).Any(l => l.Text == "Filter from the web map: Germany")));
-            }
-            finally { app.On(() => app.Form.SetLens(Lens.Access)); }
+            app.InLens(Lens.VB6, () => Assert.True(app.On(() => App.Find<Label>(d).Any(l => l.Text == "Filter from the web map: Germany"))));
         }
 
         [Fact]
@@ -107,12 +102,7 @@ namespace LiteView2Showcase.Tests
             var d = app.Open<D05Policy>(Api.DemoPolicy);
             Assert.True(app.Until(() => d.TestState.StartsWith("Blocked by company policy: https://news.example/industry")), d.TestState);
             Assert.True(app.Until(() => d.TestState.EndsWith("Tracker requests blocked: 1   (BlockedRequestCount 2)")), d.TestState);
-            try
-            {
-                app.On(() => app.Form.SetLens(Lens.Excel));
-                Assert.EndsWith("Tracker requests blocked: 1", app.On(() => d.TestState));
-            }
-            finally { app.On(() => app.Form.SetLens(Lens.Access)); }
+            app.InLens(Lens.Excel, () => Assert.EndsWith("Tracker requests blocked: 1", app.On(() => d.TestState)));
             Assert.True(app.Until(() => App.Find<D05Policy>(app.Form).Any(p => p.Title == "Pop-up: returns")));
         }
 
@@ -193,12 +183,7 @@ namespace LiteView2Showcase.Tests
             Assert.True(Crossed("FireJsEvent", "priceChanged  SKU-101 = 10.5"));
             Wait(() => d.AddToCart());
             Assert.EndsWith("  21.00", app.On(() => d.TestState));
-            try
-            {
-                app.On(() => app.Form.SetLens(Lens.Excel));
-                Assert.Equal(10.5, app.On(() => App.Find<SheetGrid>(d).Single().Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells["SKU"].Value, "SKU-101")).Cells["Price"].Value));
-            }
-            finally { app.On(() => app.Form.SetLens(Lens.Access)); }
+            app.InLens(Lens.Excel, () => Assert.Equal(10.5, app.On(() => App.Find<SheetGrid>(d).Single().Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells["SKU"].Value, "SKU-101")).Cells["Price"].Value)));
         }
     }
 }

@@ -95,15 +95,13 @@ namespace LiteView2Showcase.Tests
             Assert.True(app.Until(() => d.TestState.Contains("drill=France")));   // the page's click has come
             app.On(() => d.SelectCustomerAt(2));
             string selected = app.On(() => d.TestState);
-            try
+            app.InLens(Lens.Excel, () =>
             {
-                app.On(() => app.Form.SetLens(Lens.Excel));
                 Assert.True(app.On(() => App.Find<SheetGrid>(d).Single().CurrentRow.Index == 3 && !App.Find<ListBox>(d).Any()));
                 app.On(() => app.Form.SetLens(Lens.VB6));
                 Assert.True(app.On(() => App.Find<RecordNav>(d).Any() && App.Find<ListBox>(d).Any()));
                 Assert.Equal(selected, app.On(() => d.TestState));
-            }
-            finally { app.On(() => app.Form.SetLens(Lens.Access)); }
+            });
             Assert.True(app.On(() => !App.Find<RecordNav>(d).Any() && !App.Find<SheetGrid>(d).Any()));
         }
     }
